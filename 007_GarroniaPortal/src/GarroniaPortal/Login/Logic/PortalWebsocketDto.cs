@@ -1,0 +1,6 @@
+namespace GarroniaPortal.Login.Logic
+{
+    internal class PortalWebsocketDto
+    {
+    }
+}

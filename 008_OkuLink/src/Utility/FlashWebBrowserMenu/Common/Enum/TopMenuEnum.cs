@@ -1,0 +1,87 @@
+using System;
+
+namespace OkuLink.Utility.FlashWebBrowserMenu.Common.Enum
+{
+    /// <summary>
+    /// フラッシュブラウザ上のペンウィンドウの接続ボタンメニュー
+    /// </summary>
+    enum TopMenuEnum
+    {
+        /// <summary>OKU-LINK</summary>
+        okuLink,
+        /// <summary>ペン</summary>
+        pen,
+        /// <summary>消しゴム</summary>
+        eraser,
+        /// <summary>ポインター</summary>
+        pointa,
+        /// <summary>保存</summary>
+        save,
+        /// <summary>クラス選択</summary>
+        selectClass,
+        /// <summary>モニタリング</summary>
+        monitoring,
+        /// <summary>生徒ロック</summary>
+        lockChild
+    }
+
+    static class TopMenuEnumExt
+    {
+        /// <summary>
+        /// Returns the name of the storyboard that opens the panel. null means the button has no
+        /// open animation, and callers must skip it.
+        /// </summary>
+        public static string getOpenStoryName(this TopMenuEnum kind)
+        {
+            switch (kind)
+            {
+                case TopMenuEnum.okuLink:
+                    return null;
+                case TopMenuEnum.pen:
+                    return "OpenPen";
+                case TopMenuEnum.eraser:
+                    return "OpenEraser";
+                case TopMenuEnum.pointa:
+                    return "OpenPointer";
+                case TopMenuEnum.save:
+                    return null;
+                case TopMenuEnum.selectClass:
+                    return "OpenSelectClassPanel";
+                case TopMenuEnum.monitoring:
+                    return null;
+                case TopMenuEnum.lockChild:
+                    return "OpenLockPanel";
+                default:
+                    return null;
+            }
+        }
+        /// <summary>
+        /// Returns the close storyboard name. save has a close animation but no open one, so the
+        /// two lists are not symmetric.
+        /// </summary>
+        public static string getCloseStoryName(this TopMenuEnum kind)
+        {
+            switch (kind)
+            {
+                case TopMenuEnum.okuLink:
+                    return null;
+                case TopMenuEnum.pen:
+                    return "ClosePen";
+                case TopMenuEnum.eraser:
+                    return "CloseEraser";
+                case TopMenuEnum.pointa:
+                    return "ClosePointer";
+                case TopMenuEnum.save:
+                    return "CloseSave";
+                case TopMenuEnum.selectClass:
+                    return "CloseSelectClassPanel";
+                case TopMenuEnum.monitoring:
+                    return null;
+                case TopMenuEnum.lockChild:
+                    return "CloseLockPanel";
+                default:
+                    return null;
+            }
+        }
+    }
+}
