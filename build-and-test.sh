@@ -1,0 +1,7 @@
+#!/bin/bash
+# Builds every part of the suite and runs all tests (xunit, net48) under mono inside Xvfb.
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+dotnet build Garronia.slnx
+xvfb-run -a -s "-screen 0 1280x1024x24" dotnet test Garronia.slnx --no-build
