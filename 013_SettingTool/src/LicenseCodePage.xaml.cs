@@ -51,9 +51,9 @@ namespace SettingTool
             // invalid.
             this.SaveCurrentSetting();
 
-            // With ZENMENO the address page was skipped on the way in, so Back returns straight to
+            // With ASP the address page was skipped on the way in, so Back returns straight to
             // the server type page.
-            if (App.CurrentSettingToolDto.ServerUse == Dto.SettingToolDto.SERVER_USE.ZENMENO)
+            if (App.CurrentSettingToolDto.ServerUse == Dto.SettingToolDto.SERVER_USE.ASP)
             {
                 this.NavigationService.Navigate(new ServerTypePage());
             }

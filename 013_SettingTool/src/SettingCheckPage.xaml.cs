@@ -139,7 +139,7 @@ namespace SettingTool
         {
             // Ports are compared as strings, so the same number written differently still counts
             // as a change.
-            if (App.CurrentSettingToolDto.OkuLinkHttpPort == App.BeforeSettingToolDto.OkuLinkHttpPort)
+            if (App.CurrentSettingToolDto.VelvoMexHttpPort == App.BeforeSettingToolDto.VelvoMexHttpPort)
             {
                 return true;//変更なし
             }
@@ -159,7 +159,7 @@ namespace SettingTool
             delStartInfo.FileName = "netsh";
             // The old reservation is deleted first; its exit code is only logged, so a missing
             // reservation does not stop the apply.
-            delStartInfo.Arguments = @"http delete urlacl url=http://*:" + ToPortArgument(App.BeforeSettingToolDto.OkuLinkHttpPort) + "/";
+            delStartInfo.Arguments = @"http delete urlacl url=http://*:" + ToPortArgument(App.BeforeSettingToolDto.VelvoMexHttpPort) + "/";
             delStartInfo.CreateNoWindow = true;
             delStartInfo.UseShellExecute = false;
             using (var delProcess = System.Diagnostics.Process.Start(delStartInfo))
@@ -173,7 +173,7 @@ namespace SettingTool
             addStartInfo.FileName = "netsh";
             // The new reservation is granted to everyone, so the local HTTP listener can bind to
             // it without administrator rights.
-            addStartInfo.Arguments = @"http add urlacl url=http://*:" + ToPortArgument(App.CurrentSettingToolDto.OkuLinkHttpPort) + "/ user=everyone";
+            addStartInfo.Arguments = @"http add urlacl url=http://*:" + ToPortArgument(App.CurrentSettingToolDto.VelvoMexHttpPort) + "/ user=everyone";
             addStartInfo.CreateNoWindow = true;
             addStartInfo.UseShellExecute = false;
             using (var addProcess = System.Diagnostics.Process.Start(addStartInfo))
@@ -254,8 +254,8 @@ namespace SettingTool
             // that digit sequence in the file is replaced, not only the port settings; an empty
             // old value matches at every position.
             replaces[App.BeforeSettingToolDto.JettyPort] = App.CurrentSettingToolDto.JettyPort;
-            replaces[App.BeforeSettingToolDto.OkuLinkHttpPort] = App.CurrentSettingToolDto.OkuLinkHttpPort;
-            replaces[App.BeforeSettingToolDto.OkuLinkUdpPort] = App.CurrentSettingToolDto.OkuLinkUdpPort;
+            replaces[App.BeforeSettingToolDto.VelvoMexHttpPort] = App.CurrentSettingToolDto.VelvoMexHttpPort;
+            replaces[App.BeforeSettingToolDto.VelvoMexUdpPort] = App.CurrentSettingToolDto.VelvoMexUdpPort;
             ReplaceSettingFile(Path.Combine(GarroniaDirPath, Properties.Settings.Default.OkuLinkSettingDefaultPath), Encoding.UTF8, replaces);
 
             //【オクリンク】読みこみ
@@ -271,7 +271,7 @@ namespace SettingTool
             // Prefixing with "localhost:" keeps the port replacement limited to host:port text in
             // this file.
             replaces["localhost:" + App.BeforeSettingToolDto.JettyPort] = "localhost:" + App.CurrentSettingToolDto.JettyPort;
-            replaces["localhost:" + App.BeforeSettingToolDto.OkuLinkHttpPort] = "localhost:" + App.CurrentSettingToolDto.OkuLinkHttpPort;
+            replaces["localhost:" + App.BeforeSettingToolDto.VelvoMexHttpPort] = "localhost:" + App.CurrentSettingToolDto.VelvoMexHttpPort;
             ReplaceSettingFile(Path.Combine(GarroniaDirPath, Properties.Settings.Default.OkuLinkConfigDiconPath), Encoding.GetEncoding("Shift-JIS"), replaces);
 
             //【オクリンク】jdbc
@@ -297,12 +297,12 @@ namespace SettingTool
             replaces = new Dictionary<string, string>();
             // The two batch files keep the port reservation commands in step with the new HTTP
             // port.
-            replaces[App.BeforeSettingToolDto.OkuLinkHttpPort] = App.CurrentSettingToolDto.OkuLinkHttpPort;
+            replaces[App.BeforeSettingToolDto.VelvoMexHttpPort] = App.CurrentSettingToolDto.VelvoMexHttpPort;
             ReplaceSettingFile(Path.Combine(GarroniaDirPath, Properties.Settings.Default.NetSettingRegBatPath), Encoding.UTF8, replaces);
 
             //オクリンクサーバーHTTPポート番号削除
             replaces = new Dictionary<string, string>();
-            replaces[App.BeforeSettingToolDto.OkuLinkHttpPort] = App.CurrentSettingToolDto.OkuLinkHttpPort;
+            replaces[App.BeforeSettingToolDto.VelvoMexHttpPort] = App.CurrentSettingToolDto.VelvoMexHttpPort;
             ReplaceSettingFile(Path.Combine(GarroniaDirPath, Properties.Settings.Default.NetSettingDelBatPath), Encoding.UTF8, replaces);
         }
 

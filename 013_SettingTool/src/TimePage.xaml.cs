@@ -161,9 +161,9 @@ namespace SettingTool
             connectCheck.ShowDialog();
 
             // サーバー時間を返す
-            if (connectCheck.Status == ConnectCheckWindow.STATUS.SUCCESS)
+            if (connectCheck.Status == ConnectCheckWindow.STATUS.OK)
             {
-                // Only a SUCCESS status yields a time. Any other status returns null, which
+                // Only an OK status yields a time. Any other status returns null, which
                 // UpdateView shows as the error text.
                 return connectCheck.ServerTime;
             }

@@ -151,9 +151,9 @@ namespace SettingTool.Logic
             // サーバー
             if (App.CurrentSettingToolDto.ServerUse == SettingToolDto.SERVER_USE.PKG)
             {
-                // The address is validated only for PKG. Every address type other than IP_ADDRESS
+                // The address is validated only for PKG. Every address type other than IP
                 // is checked as a host name.
-                if (App.CurrentSettingToolDto.ServerAddressType == SettingToolDto.SERVER_ADDRESS_TYPE.IP_ADDRESS)
+                if (App.CurrentSettingToolDto.ServerAddressType == SettingToolDto.SERVER_ADDRESS_TYPE.IP)
                 {
                     // The specific message is discarded; every failure reports the single
                     // warning_setting.
