@@ -167,6 +167,13 @@ namespace InkFepNDLib
         [DispIdAttribute(25)]
         [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         short LoadInkJsonText([MarshalAs(UnmanagedType.BStr)] string text);
+
+        /// <summary>
+        /// Space recognition flag, set by the handwriting pad (0 with Japanese, 1 with English).
+        /// Its DispId is not known here, so it has no DispIdAttribute and the call is bound by
+        /// name through IDispatch.
+        /// </summary>
+        int RecogSpace { get; set; }
     }
 
     /// <summary>
@@ -242,5 +249,11 @@ namespace InkFepNDLib
         [DispIdAttribute(25)]
         [MethodImplAttribute(MethodImplOptions.PreserveSig | MethodImplOptions.InternalCall)]
         public virtual extern short LoadInkJsonText([MarshalAs(UnmanagedType.BStr)] string text);
+
+        public virtual extern int RecogSpace { [MethodImplAttribute(MethodImplOptions.InternalCall)] get; [MethodImplAttribute(MethodImplOptions.InternalCall)] set; }
+
+        public virtual extern event _DInkFepNDEvents_OnIncrementalRecogEventHandler OnIncrementalRecog;
+
+        public virtual extern event _DInkFepNDEvents_TestDestroyEventHandler TestDestroy;
     }
 }

@@ -179,7 +179,7 @@ namespace InkToolNXLib {
         }
         
         public void Dispose() {
-            this.Finalize();
+            Cleanup();
             System.GC.SuppressFinalize(this);
         }
     }
