@@ -9,6 +9,7 @@ namespace NetFwTypeLib
     /// DispId values must match the COM definitions or calls bind to the wrong members.
     /// </summary>
     [ComImport, Guid("644EFD52-CCF9-486C-97A2-39F352570B30"), TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwAuthorizedApplications : IEnumerable
     {
         [DispId(3)]
@@ -16,6 +17,7 @@ namespace NetFwTypeLib
     }
 
     [ComImport, Guid("F7898AF5-CAC4-4632-A2EC-DA06E5111AF2"), TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwMgr
     {
         /// <summary>
@@ -26,6 +28,7 @@ namespace NetFwTypeLib
     }
 
     [ComImport, Guid("D46D2478-9AC9-4008-9DC7-5563CE5536CC"), TypeIdentifier]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwPolicy
     {
         INetFwProfile CurrentProfile { [DispId(1)] [return: MarshalAs(UnmanagedType.Interface)] get; }
@@ -36,18 +39,21 @@ namespace NetFwTypeLib
     /// per-profile authorized-application list.
     /// </summary>
     [ComImport, TypeIdentifier, Guid("98325047-C671-4174-8D81-DEFCD3F03186")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwPolicy2
     {
         INetFwRules Rules { [DispId(7)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
     [ComImport, TypeIdentifier, Guid("174A0DDA-E9F9-449D-993B-21AB667CA456")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwProfile
     {
         INetFwAuthorizedApplications AuthorizedApplications { [DispId(10)] [return: MarshalAs(UnmanagedType.Interface)] get; }
     }
 
     [ComImport, TypeIdentifier, Guid("AF230D27-BABA-4E42-ACED-F524F22CFCE2")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwRule
     {
         string Name { [DispId(1)] [return: MarshalAs(UnmanagedType.BStr)] get; [DispId(1)] [param: In, MarshalAs(UnmanagedType.BStr)] set; }
@@ -76,7 +82,33 @@ namespace NetFwTypeLib
         NET_FW_ACTION_MAX
     }
 
+    [TypeIdentifier("58fbcf7c-e7a9-467c-80b3-fc65e8fcca08", "NetFwTypeLib.NET_FW_IP_PROTOCOL_")]
+    public enum NET_FW_IP_PROTOCOL_
+    {
+        NET_FW_IP_PROTOCOL_TCP = 6,
+        NET_FW_IP_PROTOCOL_UDP = 17,
+        NET_FW_IP_PROTOCOL_ANY = 256
+    }
+
+    [TypeIdentifier("58fbcf7c-e7a9-467c-80b3-fc65e8fcca08", "NetFwTypeLib.NET_FW_PROFILE_TYPE2_")]
+    public enum NET_FW_PROFILE_TYPE2_
+    {
+        NET_FW_PROFILE2_DOMAIN = 1,
+        NET_FW_PROFILE2_PRIVATE = 2,
+        NET_FW_PROFILE2_PUBLIC = 4,
+        NET_FW_PROFILE2_ALL = 0x7fffffff
+    }
+
+    [TypeIdentifier("58fbcf7c-e7a9-467c-80b3-fc65e8fcca08", "NetFwTypeLib.NET_FW_RULE_DIRECTION_")]
+    public enum NET_FW_RULE_DIRECTION_
+    {
+        NET_FW_RULE_DIR_IN = 1,
+        NET_FW_RULE_DIR_OUT = 2,
+        NET_FW_RULE_DIR_MAX = 3
+    }
+
     [ComImport, TypeIdentifier, Guid("9C4C6277-5027-441E-AFAE-CA1F542DA009")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface INetFwRules : IEnumerable
     {
         [DispId(2)]
