@@ -1,3 +1,3 @@
 @rem Removes the URL reservation of the port of OkuLink's web service, run by the uninstaller.
 @rem SettingTool rewrites the port number below when the port is changed, and saves this file with a byte order mark.
-@netsh http delete urlacl url=http://*:8090/
+@netsh http delete urlacl url=http://*:8081/
