@@ -57,8 +57,26 @@ namespace DaldeZa.Common.Util
         }
         private static int getDesktopDpiX()
         {
-            // IntPtr.Zero asks for the whole desktop's device context.
-            return GetDeviceCaps(Graphics.FromHwnd(IntPtr.Zero).GetHdc(), (int)DeviceCap.LOGPIXELSX);
+            // IntPtr.Zero asks for the whole desktop's device context. The HDC is released and the
+            // Graphics disposed, since GDI+ stays busy with an HDC that is never released.
+            using (Graphics g = Graphics.FromHwnd(IntPtr.Zero))
+            {
+                IntPtr hdc = g.GetHdc();
+                try
+                {
+                    return GetDeviceCaps(hdc, (int)DeviceCap.LOGPIXELSX);
+                }
+                catch (EntryPointNotFoundException)
+                {
+                }
+                finally
+                {
+                    g.ReleaseHdc(hdc);
+                }
+                // Stand-in where gdi32 has no GetDeviceCaps (mono maps gdi32 to libgdiplus): the
+                // DPI that GDI+ reports for the same desktop.
+                return (int)g.DpiX;
+            }
         }
 
     }
