@@ -12,6 +12,7 @@ namespace DaldeZa.Endpoint
         public LoginCompleteNoticeClientEndpoint(string ipAddress, int port, LoginCompletedMessage loginCompletedMessage) : base(ipAddress, port)
         {
             this.loginCompletedMessage = loginCompletedMessage;
+            connect();
         }
 
         protected override void onOpen(object sender, EventArgs e)

@@ -15,7 +15,6 @@ namespace DaldeZa.Endpoint.Base
         {
             this.ipAddress = ipAddress;
             this.port = port;
-            connect();
         }
 
         /// <summary>
@@ -76,7 +75,10 @@ namespace DaldeZa.Endpoint.Base
         /// </summary>
         public virtual void close()
         {
-            wsClient.Close();
+            if (wsClient != null)
+            {
+                wsClient.Close();
+            }
         }
 
         /// <summary>

@@ -201,7 +201,7 @@ namespace GarroniaPortal.Login.Logic
             
         }
 
-        private static void HandleServerSessionClosed(WebSocketSession session, CloseReason e)
+        private static void HandleServerSessionClosed(WebSocketSession session, SuperSocket.SocketBase.CloseReason e)
         {
             LogUtil.Debug("[OkulinkWebsocket][OnClose]オクリンクとの接続が切断されました。");
         }

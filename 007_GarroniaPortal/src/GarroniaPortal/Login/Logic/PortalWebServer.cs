@@ -436,7 +436,7 @@ namespace GarroniaPortal.Login.Logic
 
 
                         loginForm.inputAccountInfoDto = new AccountInfoDto();
-                        loginForm.inputAccountInfoDto.userKbn = loginForm.loginInfoDto.userId;
+                        loginForm.inputAccountInfoDto.userId = loginForm.loginInfoDto.userId;
 
                         loginForm.loginInfoDto.forwardUrl = Resources.WEB_PORTAL_TOP_URL;
 

@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 using GarroniaPortal.Common.Util;
 using GarroniaPortal.Common.Logic;
 
-namespace GarroniaPortalr.Common.Util
+namespace GarroniaPortal.Common.Util
 {
     class NetworkUtil
     {
