@@ -44,7 +44,11 @@ namespace okulinkRegister.Tests
 
         public void Dispose()
         {
-            if (started != null && !started.HasExited) started.Kill();
+            if (started != null)
+            {
+                if (!started.HasExited) started.Kill();
+                started.Dispose();
+            }
             foreach (RegistryView view in new[] { RegistryView.Registry64, RegistryView.Registry32 })
             {
                 using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, view))
@@ -85,8 +89,10 @@ namespace okulinkRegister.Tests
             }
         }
 
+        /// <summary>Stands in for a script that ships in the install tree beside the dll.</summary>
         void RecordingScript(string relativePath, string name)
         {
+            Assert.True(File.Exists(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Garronia", relativePath)), relativePath);
             Script(relativePath, "echo " + name + " >> \"" + runLog + "\"");
         }
 
