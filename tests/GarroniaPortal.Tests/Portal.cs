@@ -166,11 +166,24 @@ namespace GarroniaPortal.Tests
             return port;
         }
 
-        public static void Run(string file, string args)
+        public static string Run(string file, string args)
         {
-            using (Process process = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false }))
+            using (Process process = Process.Start(new ProcessStartInfo(file, args) { UseShellExecute = false, RedirectStandardOutput = true }))
             {
+                string output = process.StandardOutput.ReadToEnd();
                 process.WaitForExit(20000);
+                return output;
+            }
+        }
+
+        /// <summary>Focuses the portal's window and sends it keys with xdotool ("type abc", "key Return").</summary>
+        public static void Keys(Process portal, params string[] xdotoolCommands)
+        {
+            string window = Run("xdotool", "search --sync --pid " + portal.Id).Split('\n')[0];
+            foreach (string command in xdotoolCommands)
+            {
+                Run("xdotool", "windowfocus --sync " + window);
+                Run("xdotool", command);
             }
         }
 

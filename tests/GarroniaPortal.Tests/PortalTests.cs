@@ -69,7 +69,7 @@ namespace GarroniaPortal.Tests
                 Process process = portal.Start();
                 portal.WaitLog("(システム情報：ここまで)");
                 Thread.Sleep(3000);
-                Portal.Run("xdotool", "key Return");
+                Portal.Keys(process, "key Return");
                 Assert.True(process.WaitForExit(15000));
                 Assert.Equal(0, process.ExitCode);
                 Assert.DoesNotContain("ポータルWebサーバを起動", portal.Log);
@@ -227,10 +227,7 @@ namespace GarroniaPortal.Tests
                 Process process = portal.Start();
                 Portal.Until(() => System.Text.RegularExpressions.Regex.Matches(portal.Log, "IPアドレス").Count == 2, 20000, "second start");
                 Thread.Sleep(3000);
-                foreach (string xdotool in new[] { "type --delay 30 t001", "key Tab", "type --delay 30 sensei", "key Return" })
-                {
-                    Portal.Run("xdotool", xdotool);
-                }
+                Portal.Keys(process, "type --delay 30 t001", "key Tab", "type --delay 30 sensei", "key Return");
                 int okulinkPort = int.Parse(portal.WaitArgs("OkuLink")[0]);
                 using (var okulink = new WsClient(okulinkPort))
                 {
