@@ -179,7 +179,7 @@ namespace GarroniaPortal.Tests
         /// <summary>Focuses the portal's window and sends it keys with xdotool ("type abc", "key Return").</summary>
         public static void Keys(Process portal, params string[] xdotoolCommands)
         {
-            string window = Run("xdotool", "search --sync --pid " + portal.Id).Split('\n')[0];
+            string window = Run("timeout", "20 xdotool search --sync --pid " + portal.Id).Split('\n')[0];
             foreach (string command in xdotoolCommands)
             {
                 Run("xdotool", "windowfocus --sync " + window);
