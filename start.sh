@@ -1,0 +1,27 @@
+#!/bin/bash
+# Builds the suite, lays the built parts out in the install layout (as 009's installer lays them
+# out) under layout/Garronia, and starts the program's start there under mono:
+#   ./start.sh teacher|child [startup | startupAuthenticate <auth>]
+# The stand-in school server (GARRONIA_HTTP_HOST_NAME of the env files) runs while it does.
+set -euo pipefail
+cd "$(dirname "$0")"
+dotnet build Garronia.slnx -nologo -v q >/dev/null
+out=bin/Debug/net48
+G=layout/Garronia
+rm -rf "$G"
+mkdir -p "$G"/{DaldeZa,OkuLink,AppUpdate,middle,RequiredComponentStarter}
+cp -r 004_StartManager/$out "$G/StartManager"
+cp -r 013_SettingTool/$out "$G/SettingTool"
+for mode in teacher child; do
+    cp -r 007_GarroniaPortal/$out "$G/GarroniaPortal_$mode"
+    cp 007_GarroniaPortal/env/$mode/garronia.env 007_GarroniaPortal/src/UpdaterExecuter/$out/UpdaterExecuter.exe* "$G/GarroniaPortal_$mode/"
+done
+cp -r 009_okulinkRegister/Garronia/. "$G/"
+
+stubs/chrome/register-chrome.sh
+mono stubs/SchoolServer/$out/SchoolServer.exe 18080 &
+server=$!
+trap 'kill $server' EXIT
+
+cd "$G/StartManager"
+MONO_IOMAP=all mono StartManager.exe "$@"
