@@ -5,7 +5,7 @@ location.hash.substring(1).split('&').forEach(function (pair) {
   if (kv[0]) args[kv[0]] = decodeURIComponent(kv[1] || '');
 });
 
-// ミライシードWebでサインインし、ポータルWebサーバにランチャーの起動を依頼する
+// GarroniaWebでサインインし、ポータルWebサーバにランチャーの起動を依頼する
 function signIn(params) {
   params.forLoginUrlRandomString = args.code;
   var body = Object.keys(params).map(function (k) { return encodeURIComponent(k) + '=' + encodeURIComponent(params[k]); }).join('&');

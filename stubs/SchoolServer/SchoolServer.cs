@@ -157,10 +157,10 @@ namespace SchoolServer
                         response.Close();
                         return;
                     case "/portal":
-                        Send(response, 200, "text/html", "<html><head><meta charset=\"UTF-8\"><title>ミライシード ポータル</title></head><body><h1>ポータル</h1><p>クラス：" + HttpUtility.HtmlEncode(q["classId"]) + "</p></body></html>");
+                        Send(response, 200, "text/html", "<html><head><meta charset=\"UTF-8\"><title>Garronia ポータル</title></head><body><h1>ポータル</h1><p>クラス：" + HttpUtility.HtmlEncode(q["classId"]) + "</p></body></html>");
                         return;
                     case "/authCheck":
-                        Send(response, 200, "text/html", "<html><head><meta charset=\"UTF-8\"><title>ミライシード 補助簿</title></head><body><h1>補助簿</h1></body></html>");
+                        Send(response, 200, "text/html", "<html><head><meta charset=\"UTF-8\"><title>Garronia 補助簿</title></head><body><h1>補助簿</h1></body></html>");
                         return;
                 }
                 Send(response, 404, "text/plain", "not found");

@@ -14,7 +14,7 @@ namespace GarroniaPortal
 {
     /// <summary>
     /// ログイン画面。ポータルWebサーバを起動し、オンラインであればブラウザでログイン画面を表示する。
-    /// オフラインであれば保存済みのアカウントでログインし、オクリンクを起動する。
+    /// オフラインであれば保存済みのアカウントでログインし、OkuLinkを起動する。
     /// </summary>
     public class LoginForm : Form
     {
@@ -27,7 +27,7 @@ namespace GarroniaPortal
         /// <summary>入力されたアカウント情報（選択クラス）</summary>
         public AccountInfoDto inputAccountInfoDto;
 
-        /// <summary>オクリンク契約あり（ランチャーのオクリンクアイコン表示）</summary>
+        /// <summary>OkuLink契約あり（ランチャーのOkuLinkアイコン表示）</summary>
         public bool onlyOkulinkContractFlg
         {
             get { return Program.garroniaConfigDto != null && "1".Equals(Program.garroniaConfigDto.okuContractFlg); }
@@ -51,7 +51,7 @@ namespace GarroniaPortal
 
         public LoginForm()
         {
-            Text = "ミライシード";
+            Text = "Garronia";
             StartPosition = FormStartPosition.CenterScreen;
             FormBorderStyle = FormBorderStyle.FixedSingle;
             MaximizeBox = false;
@@ -104,7 +104,7 @@ namespace GarroniaPortal
         }
 
         /// <summary>
-        /// オフラインログイン用のアカウントとクラス所属情報をミライシードWebから取得して保存する
+        /// オフラインログイン用のアカウントとクラス所属情報をGarroniaWebから取得して保存する
         /// </summary>
         private void saveOfflineLoginData()
         {
@@ -129,7 +129,7 @@ namespace GarroniaPortal
         }
 
         /// <summary>
-        /// 保存済みのアカウントでログインし、オクリンクをオフラインで起動する
+        /// 保存済みのアカウントでログインし、OkuLinkをオフラインで起動する
         /// </summary>
         private void offlineLogin()
         {
@@ -147,7 +147,7 @@ namespace GarroniaPortal
             loginInfoDto = new LoginInfoDto { userId = account.userId, userKbn = account.userKbn };
             loginSettingsDto = LoginSettingsLogic.selectLocalLoginSettings();
             Program.offlineLoginFlg = true;
-            lblMessage.Text = "オクリンクを起動しています。";
+            lblMessage.Text = "OkuLinkを起動しています。";
             OkuLinkStarter.startOkulinkOffline(this);
             openLocalPage(Resources.HTML_OFFLINE_PORTAL, "");
         }

@@ -1,7 +1,7 @@
 ﻿namespace SettingTool.Properties {
     
     /// <summary>
-    /// 設定ツールの設定 (SettingTool.exe.config の applicationSettings)。パスはミライシードのフォルダ(実行ファイルの親フォルダ)からの相対パス
+    /// 設定ツールの設定 (SettingTool.exe.config の applicationSettings)。パスはGarroniaのフォルダ(実行ファイルの親フォルダ)からの相対パス
     /// </summary>
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
     internal sealed partial class Settings : global::System.Configuration.ApplicationSettingsBase {
@@ -59,7 +59,7 @@
             }
         }
         
-        /// <summary>オクリンクの待ち受けポート(HTTP)</summary>
+        /// <summary>OkuLinkの待ち受けポート(HTTP)</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("8081")]
         public string VelvoMexHttpPort {
@@ -68,7 +68,7 @@
             }
         }
         
-        /// <summary>オクリンクの待ち受けポート(UDP)</summary>
+        /// <summary>OkuLinkの待ち受けポート(UDP)</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("8082")]
         public string VelvoMexUdpPort {
@@ -77,7 +77,7 @@
             }
         }
         
-        /// <summary>オクリンクのDBバージョンファイル</summary>
+        /// <summary>OkuLinkのDBバージョンファイル</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("OkuLink\\okulink_db_version.txt")]
         public string OkuLinkDBVersionFilePath {
@@ -113,7 +113,7 @@
             }
         }
         
-        /// <summary>オクリンクのデフォルト設定ファイル</summary>
+        /// <summary>OkuLinkのデフォルト設定ファイル</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("OkuLink\\OkuLinkSettingDefault.ini")]
         public string OkuLinkSettingDefaultPath {
@@ -122,7 +122,7 @@
             }
         }
         
-        /// <summary>オクリンクの設定ファイル</summary>
+        /// <summary>OkuLinkの設定ファイル</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("OkuLink\\OkuLinkSetting.ini")]
         public string OkuLinkSettingPath {
@@ -131,7 +131,7 @@
             }
         }
         
-        /// <summary>オクリンクのconfig.dicon</summary>
+        /// <summary>OkuLinkのconfig.dicon</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("OkuLink\\middle\\jetty-distribution-9.2.10.v20150310\\webapps\\okulink\\WEB-INF\\classes\\config.dicon")]
         public string OkuLinkConfigDiconPath {
@@ -140,7 +140,7 @@
             }
         }
         
-        /// <summary>オクリンクのjdbc.dicon</summary>
+        /// <summary>OkuLinkのjdbc.dicon</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("OkuLink\\middle\\jetty-distribution-9.2.10.v20150310\\webapps\\okulink\\WEB-INF\\classes\\jdbc.dicon")]
         public string OkuLinkJdbcDiconPath {
@@ -167,7 +167,7 @@
             }
         }
         
-        /// <summary>オクリンクHTTPポート予約登録バッチ</summary>
+        /// <summary>OkuLinkHTTPポート予約登録バッチ</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("bat\\okulink_netsetting_reg.bat")]
         public string NetSettingRegBatPath {
@@ -176,7 +176,7 @@
             }
         }
         
-        /// <summary>オクリンクHTTPポート予約削除バッチ</summary>
+        /// <summary>OkuLinkHTTPポート予約削除バッチ</summary>
         [global::System.Configuration.ApplicationScopedSettingAttribute()]
         [global::System.Configuration.DefaultSettingValueAttribute("bat\\okulink_netsetting_del.bat")]
         public string NetSettingDelBatPath {

@@ -10,7 +10,7 @@ namespace GarroniaPortal.Login
     {
         public MessageForm(string message)
         {
-            Text = "ミライシード";
+            Text = "Garronia";
             StartPosition = FormStartPosition.CenterScreen;
             FormBorderStyle = FormBorderStyle.FixedDialog;
             MaximizeBox = false;

@@ -4,7 +4,7 @@ using System;
 namespace GarroniaPortal.Common.Util
 {
     /// <summary>
-    /// ミライシードWebのURL（GARRONIA_HTTP_HOST_NAME + GARRONIA_CONTEXT_NAME + パス）を作成する
+    /// GarroniaWebのURL（GARRONIA_HTTP_HOST_NAME + GARRONIA_CONTEXT_NAME + パス）を作成する
     /// </summary>
     public class GarroniaWebUrlUtil
     {
