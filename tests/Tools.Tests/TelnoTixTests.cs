@@ -92,6 +92,7 @@ namespace Tools.Tests
             int port = FreePort();
 
             PostgresUtil.StartPostgres(port);
+            Parts.WaitLines(calls, 1);
             PostgresUtil.StopPostgres();
 
             string[] lines = Parts.WaitLines(calls, 2);
