@@ -11,7 +11,7 @@ namespace GarroniaPortal.Common.Util
     /// </summary>
     public class WebRequestUtil
     {
-        public enum HttpMethodEnum { GET, POST }
+        public enum HttpMethodEnum { GET }
 
         private const int DEFAULT_TIMEOUT = 10000;
 
@@ -31,23 +31,13 @@ namespace GarroniaPortal.Common.Util
             try
             {
                 string query = createQuery(paramDictionary);
-                if (method == HttpMethodEnum.GET && query.Length > 0)
+                if (query.Length > 0)
                 {
                     url += (url.Contains("?") ? "&" : "?") + query;
                 }
                 HttpWebRequest request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = method.ToString();
                 request.Timeout = timeout;
-                if (method == HttpMethodEnum.POST)
-                {
-                    byte[] body = Encoding.UTF8.GetBytes(query);
-                    request.ContentType = "application/x-www-form-urlencoded";
-                    request.ContentLength = body.Length;
-                    using (Stream stream = request.GetRequestStream())
-                    {
-                        stream.Write(body, 0, body.Length);
-                    }
-                }
                 using (HttpWebResponse response = (HttpWebResponse)request.GetResponse())
                 using (StreamReader reader = new StreamReader(response.GetResponseStream(), Encoding.UTF8))
                 {
