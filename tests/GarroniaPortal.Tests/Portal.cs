@@ -26,6 +26,7 @@ namespace GarroniaPortal.Tests
         static readonly string testOutput = AppDomain.CurrentDomain.BaseDirectory;
         readonly string root = Path.Combine(Path.GetTempPath(), "portal-tests-" + Guid.NewGuid().ToString("N"));
         readonly List<Process> started = new List<Process>();
+        readonly ConcurrentQueue<string> output = new ConcurrentQueue<string>();
         public readonly string Home, Install, Garronia;
         public readonly int SchoolPort = FreePort();
         public SchoolServer.SchoolServer School;
@@ -76,12 +77,25 @@ namespace GarroniaPortal.Tests
             info.EnvironmentVariables["MONO_IOMAP"] = "all";
             info.EnvironmentVariables["PATH"] = string.Join(":", new[] { "DaldeZa", "OkuLink", "HojoboLauncherR" }.Select(d => Path.Combine(Garronia, d))) + ":" + Environment.GetEnvironmentVariable("PATH");
             Process process = Process.Start(info);
-            process.OutputDataReceived += (s, e) => { };
+            process.OutputDataReceived += (s, e) => { if (e.Data != null) output.Enqueue(e.Data); };
             process.ErrorDataReceived += (s, e) => { };
             process.BeginOutputReadLine();
             process.BeginErrorReadLine();
             started.Add(process);
             return process;
+        }
+
+        /// <summary>
+        /// A client of the portal's websocket server, as DaldeZa connects, once the server has taken its session:
+        /// websocket-sharp tells the client it is open before the server side's open event has run.
+        /// </summary>
+        public WsClient Connect(int port)
+        {
+            Func<int> sessions = () => output.Count(line => line.StartsWith("[WS]Session Connected"));
+            int before = sessions();
+            var client = new WsClient(port);
+            Until(() => sessions() > before, 10000, "session connected");
+            return client;
         }
 
         public string Log

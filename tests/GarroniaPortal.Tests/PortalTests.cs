@@ -148,7 +148,7 @@ namespace GarroniaPortal.Tests
                 portal.Start();
                 Portal.Http(portal.SignIn("t001", "sensei"));
                 int portalPort = int.Parse(System.Text.RegularExpressions.Regex.Match(portal.WaitArgs("DaldeZa")[0], @"portal-port:(\d+)").Groups[1].Value);
-                using (var portalClient = new WsClient(portalPort))
+                using (var portalClient = portal.Connect(portalPort))
                 {
                     string start = "http://127.0.0.1:" + portal.WebPort + "/nativePortal/startOkulink?userId=t001&apSessionId=s1";
                     Assert.Contains("処理中です", Portal.Http(start));
@@ -197,7 +197,7 @@ namespace GarroniaPortal.Tests
                 Portal.Http(portal.SignIn("t001", "sensei"));
                 int portalPort = int.Parse(System.Text.RegularExpressions.Regex.Match(portal.WaitArgs("DaldeZa")[0], @"portal-port:(\d+)").Groups[1].Value);
                 string local = "http://127.0.0.1:" + portal.WebPort;
-                using (var portalClient = new WsClient(portalPort))
+                using (var portalClient = portal.Connect(portalPort))
                 {
                     Portal.Http(local + "/nativePortal/restart");
                     portalClient.Next("portal-logout");
