@@ -1,6 +1,7 @@
 // Stand-in for the school's web server (the host in GARRONIA_HTTP_HOST_NAME): a small HTTP server on
 // 127.0.0.1 answering the endpoints the suite calls from a data file (school-data.json), keyed by
-// the terminal's login code (FOR_LOGIN_URL_RANDOM_STRING). Its licence check always refuses.
+// the terminal's login code (FOR_LOGIN_URL_RANDOM_STRING). Its licence check always refuses: every
+// request with SettingTool's user agent except the server-time check gets 403.
 // Start: mono SchoolServer.exe [port (18080)] [data file (school-data.json beside the exe)]
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -85,9 +86,9 @@ namespace SchoolServer
                     Send(response, 200, "text/plain", DateTime.Now.ToString("yyyy':'MM':'dd':'HH':'mm':'ss zzz 'JST'", System.Globalization.CultureInfo.InvariantCulture));
                     return;
                 }
-                if (path.StartsWith("/seed/start/"))
+                if (path.StartsWith("/seed/start/") || ctx.Request.UserAgent == "SettingTool")
                 {
-                    // ライセンス確認: このスタンドインは常に拒否する
+                    // ライセンス確認: このスタンドインは常に拒否する (SettingTool の要求はサーバ時刻確認以外すべて)
                     Send(response, 403, "text/html", "<html><body>ライセンスコードを確認できません。</body></html>");
                     return;
                 }
