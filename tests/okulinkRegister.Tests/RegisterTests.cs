@@ -30,7 +30,7 @@ namespace okulinkRegister.Tests
         }
 
         /// <summary>The setup's [TARGETDIR]\ and the tree the installer works in.</summary>
-        readonly string targetDir = Path.Combine(Path.GetTempPath(), "okulinkRegister-" + Guid.NewGuid().ToString("N")) + "/";
+        readonly string targetDir = Path.Combine(Path.GetTempPath(), "okulink Register-" + Guid.NewGuid().ToString("N")) + "/";
         readonly string appDir;
         readonly string runLog;
         Process started;
@@ -157,7 +157,7 @@ namespace okulinkRegister.Tests
 
                 Assert.True(app.WaitForExit(5000));
                 Assert.True(jetty.WaitForExit(5000));
-                // Mono's argument splitting drops the backslashes of the data folder's path.
+                // The install folder holds a space: the quoted data folder reaches pg_ctl as one argument.
                 string args = WaitForRun();
                 Assert.StartsWith("-o|-p 5433|-D|" + appDir + "/middle", args);
                 Assert.EndsWith("data|stop|", args);

@@ -452,8 +452,9 @@ namespace okulink_Register
 		/// </summary>
 		protected override void OnBeforeUninstall(System.Collections.IDictionary savedState)
 		{
-			// This runs before Uninstall, so the app processes, Jetty and PostgreSQL are stopped
-			// before the uninstall scripts run.
+			// Installer.Uninstall calls this from base.Uninstall, which the Uninstall override above
+			// reaches only after its uninstall scripts have run, so the app processes, Jetty and
+			// PostgreSQL are stopped after those scripts.
 			try
 			{
                 // ミライシード の上位階層ディレクトリ
@@ -790,9 +791,9 @@ namespace okulink_Register
 				tmpProcess.StartInfo.UseShellExecute = false;
 				tmpProcess.StartInfo.FileName = Path.Combine(appDir, @"middle\pgsql\bin\pg_ctl.exe");
 
-				// For example, port 5432 gives ` -o "-p 5432" -D <appDir>\middle\pgsql\data stop`.
+				// For example, port 5432 gives ` -o "-p 5432" -D "<appDir>\middle\pgsql\data" stop`.
 				tmpProcess.StartInfo.Arguments = string.Format(
-					" -o \"-p {0}\" -D {1} stop"
+					" -o \"-p {0}\" -D \"{1}\" stop"
 					, settings.PostgresPort().ToString()
 					, Path.Combine(appDir, @"middle\pgsql\data"));
 				// pg_ctl is not waited for, so the uninstall continues while PostgreSQL is still
