@@ -20,8 +20,8 @@ namespace DaldeZa.Logic
         /// <param name="classId"></param>
         public static void saveSelectClassToApp(string classId)
         {
-            // Finds the grade that holds classId and stores both the grade and the class. If no
-            // class matches, the previous selection stays as it was.
+            // Finds the grade that holds classId, stores both the grade and the class and saves the
+            // class to the selectClass file. If no class matches, the previous selection stays as it was.
             foreach (GradeClassDto gradeClass in App.gradeClassList)
             {
                 foreach (CodeDto classData in gradeClass.classList)
@@ -31,6 +31,7 @@ namespace DaldeZa.Logic
                         CodeDto selectGrade = new CodeDto(gradeClass.id, gradeClass.name);
                         App.selectedGrade = selectGrade;
                         App.selectedClass = classData;
+                        new SelectClassDao().saveClassIdSettings(classId);
                         return;
                     }
                 }

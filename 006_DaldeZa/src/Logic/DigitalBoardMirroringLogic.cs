@@ -12,7 +12,7 @@ namespace DaldeZa.Logic
         public static Dictionary<string, string> _deviceNameList = new Dictionary<string, string>();
 
         /// <summary>投影コマンドのパス</summary>
-        private static string FURUNO_DIR = "C:\\FURUNOSYSTEMS\\DMU\\mirrorApp\\mirror950";
+        private static string FURUNO_DIR = Properties.Settings.Default.DigitalBoardMirrorAppDir + "mirror950";
 
         /// <summary>
         /// 投影先の電子黒板のAccessPintIDの一覧を返す。
@@ -128,7 +128,7 @@ namespace DaldeZa.Logic
             {
                 System.Diagnostics.Process p = new System.Diagnostics.Process();
                 // UseShellExecute is false, so the executable is started directly by full path.
-                p.StartInfo.FileName = "C:\\FURUNOSYSTEMS\\DMU\\mirrorApp\\start_mirror950.exe";
+                p.StartInfo.FileName = Properties.Settings.Default.DigitalBoardMirrorAppDir + "start_mirror950.exe";
                 p.StartInfo.UseShellExecute = false;
                 p.StartInfo.RedirectStandardOutput = false;
                 p.StartInfo.RedirectStandardInput = false;

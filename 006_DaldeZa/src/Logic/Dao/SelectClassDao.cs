@@ -58,10 +58,22 @@ namespace DaldeZa.Logic.Dao
                 }
                 finally
                 {
-                    file.Close();
+                    if (file != null) file.Close();
                 }
             }
             return fileDto;
+        }
+
+        /// <summary>
+        /// 選択したクラスのIDを保存する（findClassIdSettingsが読む形式）
+        /// </summary>
+        /// <param name="classId"></param>
+        public void saveClassIdSettings(string classId)
+        {
+            using (FileStream file = new FileStream(DATA_FILE_NAME, FileMode.Create))
+            {
+                new BinaryFormatter().Serialize(file, classId);
+            }
         }
 
         /// <summary>

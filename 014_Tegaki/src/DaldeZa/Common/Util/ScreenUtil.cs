@@ -5,7 +5,7 @@ using System.Runtime.InteropServices;
 
 namespace DaldeZa.Common.Util
 {
-    class ScreenUtil
+    partial class ScreenUtil
     {
 
         public enum DeviceCap
