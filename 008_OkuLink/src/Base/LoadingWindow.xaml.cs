@@ -3,27 +3,16 @@ using System.IO;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Ini;
 using System.ComponentModel;
-using OkuLinkCustomControls;
+using CustomControls;
 using System.Windows.Controls.Primitives;
-using OkuLinkGecko;
-using OkuLink.Controls.UtilityUI;
 using OkuLink.Utility.WebBrowser;
 using System.Threading;
 using System.Diagnostics;
 using System.Windows.Interop;
-using OkuLink.Controls.MiniPanel;
 using Microsoft.Win32;
 using OkuLink.Utility;
 using System.Timers;
-using OkuLink.Utility.Log4net;
-using OkuLink.Display;
-using OkuLink.Main.Controller.Common.Constants;
-using OkuLink.Controls.Desktop.Panel;
-using OkuLink.Controls.Desktop.AppSelectPanel;
-using OkuLink.Main.Cef;
-using OkuLink.File;
 using Gecko;
 
 
@@ -91,6 +80,8 @@ namespace OkuLink.Base
 
             // OkuLinkの設定を取得
             OkuLinkSettings.Init();
+            // ポータルサーバー（jetty）のベースURL
+            App.serverAddress = OkuLinkSettings.ServerAddress().TrimEnd('/');
 
             // Gecko must be initialised before MainWindow is built, because that window uses the
             // engine.

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using OkuLink.Utility;
-using OkuLink.Utility.Log4net;
 
 namespace OkuLink.Base
 {

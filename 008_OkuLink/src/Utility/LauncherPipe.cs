@@ -10,7 +10,6 @@ using System.Windows.Forms;
 using System.Web.Script.Serialization;
 using System.Threading;
 using OkuLink.Properties;
-using OkuLink.Script;
 using System.Runtime.Serialization.Json;
 using System.IO;
 using Newtonsoft.Json;

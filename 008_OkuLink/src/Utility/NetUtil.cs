@@ -394,7 +394,7 @@ namespace OkuLink.Utility
             string path = FileUtil.getContentsFolderPath(id, contentsType, licenseCode);
 
             // ファイルが存在する場合
-            if (File.Exists(path))
+            if (System.IO.File.Exists(path))
             {
                 // ファイルがすでに存在している場合なそのまま返す
                 return path;

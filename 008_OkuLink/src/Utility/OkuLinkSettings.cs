@@ -1,4 +1,5 @@
 using System;
+using okulink_Register;
 
 namespace OkuLink.Utility
 {

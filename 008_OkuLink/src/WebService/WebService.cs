@@ -614,7 +614,7 @@ namespace OkuLink.WebService
             return b.ToString();
         }
 
-        private String getContentsTypePath(String contentsType)
+        internal static String getContentsTypePath(String contentsType)
         {
             String typePath = null;
             switch (contentsType)

@@ -6,9 +6,7 @@ using System.IO;
 using System.Diagnostics;
 
 using OkuLink.Dto;
-using OkuLink.LoginManager;
 using OkuLink.Base;
-using OkuLink.Custom.Control;
 
 using log4net;
 using System.Reflection;
@@ -164,7 +162,7 @@ namespace OkuLink.Utility.Attachments
         {
             contentsSavePath = NetUtil.DownloadContents(0, this.contentsId, this.getLicenseCode());
 
-            if(!File.Exists(contentsSavePath))
+            if(!System.IO.File.Exists(contentsSavePath))
             {
                 return;
             }
@@ -178,17 +176,17 @@ namespace OkuLink.Utility.Attachments
             tmpFilePath = FileUtil.getSystemTemporaryFolder() + this.newContentsId;
 
             //一時フォルダにファイル名を変更して作成
-            if(File.Exists(tmpFilePath))
+            if(System.IO.File.Exists(tmpFilePath))
             {
                 // Any stale file at the temporary path is deleted first, since File.Copy without
                 // overwrite throws when the target exists.
-                File.Delete(tmpFilePath);
+                System.IO.File.Delete(tmpFilePath);
             }
 
-            File.Copy(contentsSavePath, tmpFilePath);
+            System.IO.File.Copy(contentsSavePath, tmpFilePath);
 
             //ファイル更新日付をバックアップ
-            dtUpdateBackup = File.GetLastWriteTime(tmpFilePath);
+            dtUpdateBackup = System.IO.File.GetLastWriteTime(tmpFilePath);
 
             OpenFile();
         }
@@ -203,7 +201,7 @@ namespace OkuLink.Utility.Attachments
 
             // A null path also gives false here, so a failed download and an empty result both end
             // up on this branch.
-            if(!File.Exists(contentsSavePath))
+            if(!System.IO.File.Exists(contentsSavePath))
             {
                 
                 // The window closes before the alert is shown, and Window_Closed skips saving
@@ -224,7 +222,7 @@ namespace OkuLink.Utility.Attachments
         //ウィンドウ終了処理
         private void Window_Closed(object sender, EventArgs e)
         {
-            if(File.Exists(contentsSavePath))
+            if(System.IO.File.Exists(contentsSavePath))
             {
                 SaveFile();
             }
@@ -243,7 +241,7 @@ namespace OkuLink.Utility.Attachments
         {
             String ext = Path.GetExtension(tmpFilePath).ToLower().Replace(".", String.Empty);
 
-            dtUpdate = File.GetLastWriteTime(tmpFilePath);
+            dtUpdate = System.IO.File.GetLastWriteTime(tmpFilePath);
 
             //同じファイルだった場合更新不要
             if(dtUpdateBackup.CompareTo(dtUpdate) == 0)
@@ -256,7 +254,7 @@ namespace OkuLink.Utility.Attachments
 
             // This copy has no overwrite flag, so it throws if a file with the new ID already
             // exists in the contents folder.
-            File.Copy(tmpFilePath, saveFilePath);
+            System.IO.File.Copy(tmpFilePath, saveFilePath);
 
             //ユーザエージェントを更新
             String userAgent = this.UpdateUserAgent();

@@ -11,7 +11,6 @@ using System.Threading;
 using System.Diagnostics;
 using OkuLink.Base;
 using System.Security.Cryptography;
-using OkuLink.Create;
 using System.Linq;
 using System.Text;
 using System.Windows.Media.Imaging;
@@ -24,6 +23,7 @@ using OkuLink.Dto;
 using OkuLink.Properties;
 using System.Net;
 using OkuLink.Utility;
+using OkuLink.Utility.Camera.WmvCapture;
 
 namespace OkuLink.Utility.File
 {
@@ -1694,7 +1694,7 @@ namespace OkuLink.Utility.File
                     PrxProfile pp = new PrxProfile();
                     pp.change_video(newWidth, newHeight, 300000);
                     pp.change_audio(128040);
-                    cv = new WmConvert.Convert(contentsFile, savePath, pp.WmvProfileData());
+                    cv = new WmConvert.Convert(contentsFile, savePath, pp.ProfileData());
                     long pos;
                     cv.GetDuration(out pos);
                     // 終了位置の上限

@@ -1,7 +1,5 @@
 using Ionic.Zip;
-using Kirin;
 using log4net;
-using MyJsonMapper;
 using OkuLink.Base;
 using OkuLink.Dto;
 using OkuLink.Properties;
@@ -193,7 +191,7 @@ namespace OkuLink.Utility.WebBrowser
             {
                 screenShareState = App.launcherPipe.launcherLockFlgDto.screenShareState;
                 screenShareLock = App.launcherPipe.launcherLockFlgDto.screenShareLock;
-                App.launcherPipe.ValueChangeEvent += new LauncherPipe.ValueChange(ValueChangeEvent);
+                App.launcherPipe.ValueChangeEvent(new LauncherPipe.ValueChange(ValueChangeEvent));
             }
             // Teachers never see the lock icon. Students see it whenever sharing is locked,
             // whatever the share state. Otherwise the in-share icon follows screenShareState.
@@ -1123,7 +1121,7 @@ namespace OkuLink.Utility.WebBrowser
         }
 
         //useragent設定
-        private string UpdateUserAgent()
+        internal string UpdateUserAgent()
         {
             LoginDto loginDto = baseWindow.GetLoginDto();
             String valueCategory = loginDto.loginUserId + "\t" + SecurityLogic.CreateOkuLinkToken(loginDto) + "\t" + loginDto.selectedClassId;

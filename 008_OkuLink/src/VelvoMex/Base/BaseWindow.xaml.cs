@@ -4,19 +4,19 @@ using System.Windows;
 using System.Threading;
 using Gecko;
 using Gecko.Events;
-using VelvoMex.Utility;
-using VelvoMex.Dto;
+using OkuLink.Utility;
+using OkuLink.Dto;
 using System.IO;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System.Windows.Forms;
 using System.Windows.Threading;
 using System.Windows.Media;
-using VelvoMex.WebService;
+using OkuLink.WebService;
 using System.Diagnostics;
 using System.Collections;
 
-namespace VelvoMex.Base
+namespace OkuLink.Base
 {
     /// <summary>
     /// BaseWindow.xaml の相互作用ロジック
@@ -128,15 +128,15 @@ namespace VelvoMex.Base
         #region UserAgent更新
         private void UpdateUserAgent(object sender, EventArgs e)
         {
-            String token = loginDto.loginUserId + "\t" + SecurityLogic.CreateVelvoMexToken(loginDto) + "\t" + loginDto.selectedClassId;
+            String token = loginDto.loginUserId + "\t" + SecurityLogic.CreateOkuLinkToken(loginDto) + "\t" + loginDto.selectedClassId;
 
             //Firefox
-            Gecko.GeckoPreferences.User["general.useragent.override"] = "VelvoMex_FX" + "\t" + token;
+            Gecko.GeckoPreferences.User["general.useragent.override"] = "OkuLink_FX" + "\t" + token;
 
             //Internet Explorer
-            ieBrowser.ChangeUserAgent("VelvoMex_IE" + "\t" + token);
-            ieSubBrowser.ChangeUserAgent("VelvoMex_IE" + "\t" + token);
-            userAgent = "VelvoMex_IE" + "\t" + token;
+            ieBrowser.ChangeUserAgent("OkuLink_IE" + "\t" + token);
+            ieSubBrowser.ChangeUserAgent("OkuLink_IE" + "\t" + token);
+            userAgent = "OkuLink_IE" + "\t" + token;
         }
         #endregion
 
@@ -525,7 +525,7 @@ namespace VelvoMex.Base
         {
             HideProgress();
 
-            if (!browser.Url.ToString().StartsWith(VelvoMexSettings.ServerAddress()))
+            if (!browser.Url.ToString().StartsWith(OkuLinkSettings.ServerAddress()))
             {
                 ((MainWindow)this).SetOnlineStatus("true");
             }
@@ -572,8 +572,8 @@ namespace VelvoMex.Base
             browser.Stop();
             if (e.ErrorCode == -2142568428 || e.ErrorCode == -2142568435)
             {
-                messageWindow.Show(VelvoMex.Properties.Resources.MSG_NETWORK_ERROR);
-                if (!e.Uri.StartsWith(VelvoMexSettings.ServerAddress()))
+                messageWindow.Show(OkuLink.Properties.Resources.MSG_NETWORK_ERROR);
+                if (!e.Uri.StartsWith(OkuLinkSettings.ServerAddress()))
                 {
                     ((MainWindow)this).SetOnlineStatus("false");
                 }
@@ -680,12 +680,12 @@ namespace VelvoMex.Base
             // LoginDtoの設定
             LoginDto loginDto = new LoginDto();
             //　コンテンツアップロード用ユーザを作成
-            loginDto.loginUserId = "VELVOMEXTASK";
+            loginDto.loginUserId = "OKULINKTASK";
             loginDto.privatePassword = "privatePassword";
             loginDto.selectedClassId = 1;
             loginDto.forLoginUrlRandomString = this.loginDto.forLoginUrlRandomString;
 
-            String token = "VelvoMex_IE" + "\t" + loginDto.loginUserId + "\t" + SecurityLogic.CreateVelvoMexToken(loginDto) + "\t" + loginDto.selectedClassId;
+            String token = "OkuLink_IE" + "\t" + loginDto.loginUserId + "\t" + SecurityLogic.CreateOkuLinkToken(loginDto) + "\t" + loginDto.selectedClassId;
             // エラーログファイルアップロードの前に、コンテンツファイルを削除
             NetUtil.DeleteContentsFile(token);
 
