@@ -3,6 +3,8 @@
 // Only the members that 006 DaldeZa and 007 GarroniaPortal call are here; the WebSocket work is
 // handed on to WebSocketSharp-netstandard. websocket-sharp answers only the paths registered with
 // it, so every path the suite's clients use is registered: "/", "/OkuLink", "/LauncherClient".
+// A plain HTTP GET on the server's port goes to HttpRequestReceived (the launcher answers the other
+// launchers' HTTP polls on its websocket port).
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -79,6 +81,13 @@ namespace SuperSocket.WebSocket
             behavior.SendText(message);
         }
 
+        public void Send(byte[] data, int offset, int length)
+        {
+            byte[] part = new byte[length];
+            Array.Copy(data, offset, part, 0, length);
+            behavior.SendBinary(part);
+        }
+
         public void Close()
         {
             behavior.Context.WebSocket.Close();
@@ -95,6 +104,11 @@ namespace SuperSocket.WebSocket
         internal void SendText(string message)
         {
             Send(message);
+        }
+
+        internal void SendBinary(byte[] data)
+        {
+            Send(data);
         }
 
         protected override void OnOpen()
@@ -126,7 +140,7 @@ namespace SuperSocket.WebSocket
         private static readonly string[] PATHS = { "/", "/OkuLink", "/LauncherClient" };
 
         private ServerConfig config;
-        private WebSocketSharp.Server.WebSocketServer server;
+        private HttpServer server;
         private readonly ConcurrentDictionary<SessionBehavior, TWebSocketSession> sessions = new ConcurrentDictionary<SessionBehavior, TWebSocketSession>();
         private bool stopping;
 
@@ -136,6 +150,9 @@ namespace SuperSocket.WebSocket
         public event SessionHandler<TWebSocketSession, CloseReason> SessionClosed;
 
         public ServerState State { get; private set; }
+
+        /// <summary>plain HTTP GET: path and query parameters in, answer text out (null: 404)</summary>
+        public Func<string, Dictionary<string, string>, string> HttpRequestReceived { get; set; }
 
         public bool Setup(RootConfig rootConfig, ServerConfig config, params object[] providers)
         {
@@ -149,11 +166,12 @@ namespace SuperSocket.WebSocket
             try
             {
                 IPAddress address = "Any".Equals(config.Ip, StringComparison.OrdinalIgnoreCase) ? IPAddress.Any : IPAddress.Parse(config.Ip);
-                server = new WebSocketSharp.Server.WebSocketServer(address, config.Port);
+                server = new HttpServer(address, config.Port);
                 foreach (string path in PATHS)
                 {
                     server.AddWebSocketService<SessionBehavior>(path, b => b.owner = this);
                 }
+                server.OnGet += OnHttpGet;
                 stopping = false;
                 server.Start();
                 State = ServerState.Running;
@@ -178,6 +196,29 @@ namespace SuperSocket.WebSocket
         public void Dispose()
         {
             Stop();
+        }
+
+        private void OnHttpGet(object sender, HttpRequestEventArgs e)
+        {
+            Dictionary<string, string> parameters = new Dictionary<string, string>();
+            foreach (string key in e.Request.QueryString.AllKeys)
+            {
+                if (key != null)
+                {
+                    parameters[key] = e.Request.QueryString[key];
+                }
+            }
+            Func<string, Dictionary<string, string>, string> handler = HttpRequestReceived;
+            string answer = handler == null ? null : handler(e.Request.Url.AbsolutePath, parameters);
+            if (answer == null)
+            {
+                e.Response.StatusCode = 404;
+                e.Response.Close();
+                return;
+            }
+            e.Response.ContentType = "application/json";
+            e.Response.ContentEncoding = System.Text.Encoding.UTF8;
+            WebSocketSharp.Ext.WriteContent(e.Response, System.Text.Encoding.UTF8.GetBytes(answer));
         }
 
         public IEnumerable<TWebSocketSession> GetAllSessions()

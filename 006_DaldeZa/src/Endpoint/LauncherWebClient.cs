@@ -208,7 +208,7 @@ namespace DaldeZa.Endpoint
                 else
                 {
                     //（未来に往った先生は過去に戻ることはないため。）
-                    decimal wkTimeNow = decimal.Parse(DateTime.Now.ToString("yyyyMMddhhmmssfff"));
+                    decimal wkTimeNow = DateTime.Now.Ticks;
                     decimal timerTime = wkTimeNow - httpTeacherInfoMessage.send_datetime;
 
                     if (checkChangeTime(httpTeacherInfoMessage.lockDisplayFlg_datetime, wkHttpTeacherInfoDto.lockDisplayFlg_datetime))

@@ -14,13 +14,16 @@ namespace DaldeZa.Message
         /// <summary>電子黒板投影状態</summary>
         public bool mirroringState;
 
+        /// <summary>OKULINKの起動したファイル名</summary>
+        public string boardId;
+
         /// <summary>
         /// コンストラクタ
         /// </summary>
         public OkuEndMonitoringMessage(string boardId)
         {
-            // The boardId argument is not stored.
             this.mainMessage = INHERENT_MESSAGE;
+            this.boardId = boardId;
             // The mirroring state is read from App._topMenuWindow at construction, so that window
             // must exist. The value is a snapshot, not a live value.
             this.mirroringState = App._topMenuWindow._isDuringMirroring;

@@ -346,7 +346,7 @@ namespace DaldeZa.OriginalWindow
 
                     LogUtil.getLogger().Info("画面共有_開始");
 
-                    App._screenShareServerWindow.TopIcon.Fill = (ImageBrush)this.FindResource("icon_share_in");
+                    this.TopIcon.Fill = (ImageBrush)this.FindResource("icon_share_in");
 
                     // Listeners are told before the server endpoint exists and before the start
                     // message goes out.

@@ -9,6 +9,7 @@ namespace DaldeZa.Endpoint.Base
         protected WebSocket wsClient;
         protected string ipAddress;
         protected int port;
+        protected string path = "";
         protected ILog logger = LogManager.GetLogger(typeof(ClientEndpoint));
 
         public ClientEndpoint(string ipAddress, int port)
@@ -59,7 +60,7 @@ namespace DaldeZa.Endpoint.Base
         {
             if (wsClient == null || wsClient.State != WebSocketState.Open)
             {
-                wsClient = new WebSocket("ws://" + this.ipAddress + ":" + this.port);
+                wsClient = new WebSocket("ws://" + this.ipAddress + ":" + this.port + this.path);
 
                 wsClient.Opened += new EventHandler(onOpen);
                 wsClient.MessageReceived += new EventHandler<MessageReceivedEventArgs>(onMessage);
