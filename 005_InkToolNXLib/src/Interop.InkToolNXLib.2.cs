@@ -167,7 +167,8 @@ namespace InkToolNXLib
         [return: System.Runtime.InteropServices.MarshalAs(System.Runtime.InteropServices.UnmanagedType.BStr)]
         string GetVersion();
         /// <summary>
-        /// Properties of the control. Their DispIds fill the gaps between the method DispIds above;
+        /// Properties of the control. Only the stock properties have known DispIds; the control's
+        /// own properties have no DispIdAttribute, so their calls are bound by name through IDispatch.
         /// OLE_COLOR values are uint, as AxInkToolNX converts them with GetColorFromOleColor.
         /// </summary>
         [System.Runtime.InteropServices.DispId(-520)]
@@ -179,64 +180,36 @@ namespace InkToolNXLib
         short BorderStyle { get; set; }
         [System.Runtime.InteropServices.DispId(-514)]
         bool Enabled { get; set; }
-        [System.Runtime.InteropServices.DispId(4586)]
         [System.Runtime.InteropServices.ComAliasName("stdole.OLE_COLOR")]
         uint InkColor { get; set; }
-        [System.Runtime.InteropServices.DispId(4587)]
         short InkColorAlpha { get; set; }
-        [System.Runtime.InteropServices.DispId(4588)]
         short ShowBackImage { get; set; }
-        [System.Runtime.InteropServices.DispId(4589)]
         short Visibled { get; set; }
-        [System.Runtime.InteropServices.DispId(4590)]
         short UsePenPressure { get; set; }
-        [System.Runtime.InteropServices.DispId(4591)]
         short PenWidth { get; set; }
-        [System.Runtime.InteropServices.DispId(4592)]
         short PenWidthMin { get; set; }
-        [System.Runtime.InteropServices.DispId(4593)]
         short PenWidthMax { get; set; }
-        [System.Runtime.InteropServices.DispId(4594)]
         short PenKind { get; set; }
-        [System.Runtime.InteropServices.DispId(4595)]
         short Spline { get; set; }
-        [System.Runtime.InteropServices.DispId(4596)]
         short PacketEnable { get; set; }
-        [System.Runtime.InteropServices.DispId(4597)]
         float ScaleW { get; set; }
-        [System.Runtime.InteropServices.DispId(4598)]
         float ScaleH { get; set; }
-        [System.Runtime.InteropServices.DispId(4610)]
         int OffsetX { get; set; }
-        [System.Runtime.InteropServices.DispId(4611)]
         int OffsetY { get; set; }
-        [System.Runtime.InteropServices.DispId(4612)]
         short InitRetryNum { get; set; }
-        [System.Runtime.InteropServices.DispId(4613)]
         short InitRetryInterval { get; set; }
-        [System.Runtime.InteropServices.DispId(4614)]
         short ShowCursor { get; set; }
-        [System.Runtime.InteropServices.DispId(4615)]
         short TabletStatus { get; set; }
-        [System.Runtime.InteropServices.DispId(4619)]
         [System.Runtime.InteropServices.ComAliasName("stdole.OLE_COLOR")]
         uint InitFailedBackColor { get; set; }
-        [System.Runtime.InteropServices.DispId(4620)]
         [System.Runtime.InteropServices.ComAliasName("stdole.OLE_COLOR")]
         uint InitFailedTextColor { get; set; }
-        [System.Runtime.InteropServices.DispId(4621)]
         short InitFailedTextColorAlpha { get; set; }
-        [System.Runtime.InteropServices.DispId(4622)]
         string InitFailedText { get; set; }
-        [System.Runtime.InteropServices.DispId(4623)]
         string InitFailedTextFontFamily { get; set; }
-        [System.Runtime.InteropServices.DispId(4624)]
         short InitFailedTextFontSize { get; set; }
-        [System.Runtime.InteropServices.DispId(4625)]
         int InitFailedTextAreaLeft { get; set; }
-        [System.Runtime.InteropServices.DispId(4626)]
         int InitFailedTextAreaTop { get; set; }
-        [System.Runtime.InteropServices.DispId(4627)]
         short InitRetryByClick { get; set; }
     }
 
