@@ -46,7 +46,8 @@ namespace AxInkFepNDLib
 			}
 			catch (Exception)
 			{
-				// Without the right to write the registry the pad sees no recogniser installed.
+				// Mono keeps this key under /etc/mono/registry: without root the registration fails here, and
+				// the pad's install check then cannot open the key either (SecurityException at start).
 			}
 		}
 

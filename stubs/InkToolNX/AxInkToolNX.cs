@@ -42,13 +42,16 @@ namespace AxInkToolNXLib
 			}
 			catch (Exception)
 			{
-				// Without the right to write the registry the pad sees no ink control installed.
+				// Mono keeps this key under /etc/mono/registry: without root the registration fails here, and
+				// the pad's install check then cannot open the key either (SecurityException at start).
 			}
 		}
 
 		public AxInkToolNX()
 		{
 			this.DoubleBuffered = true;
+			// A click on the canvas leaves the keyboard focus with the host's control, as the pad does.
+			this.SetStyle(ControlStyles.Selectable, false);
 			this.BackColor = Color.White;
 			this.PenWidth = 5;
 		}
