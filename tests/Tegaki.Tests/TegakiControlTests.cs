@@ -136,7 +136,7 @@ namespace Tegaki.Tests
             pad.Size = new Size(360, 300);
             Assert.Equal(2, boxes.Width / boxes.Height);
             Assert.Equal(enumBackGroundImage.Japanese.getBase64Image(2), ink.BackImageText);
-            pad.Size = new Size(1600, 160);
+            pad.Size = new Size(1600, 200);
             Assert.Equal(8, boxes.Width / boxes.Height);
             Assert.Equal(enumBackGroundImage.Japanese.getBase64Image(8), ink.BackImageText);
         }
