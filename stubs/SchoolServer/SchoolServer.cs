@@ -24,6 +24,11 @@ namespace SchoolServer
         private readonly HttpListener listener = new HttpListener();
         // apSessionId → userId
         private readonly ConcurrentDictionary<string, string> sessions = new ConcurrentDictionary<string, string>();
+        // DaldeZa: userId → launcher (userId, ipAddress, portNo, classId); board accessPointId → class name
+        private readonly ConcurrentDictionary<string, JObject> launchers = new ConcurrentDictionary<string, JObject>();
+        private readonly ConcurrentDictionary<string, string> boardClassNames = new ConcurrentDictionary<string, string>();
+        /// <summary>usage log lines (userId functionCode startTime endTime) DaldeZa sent</summary>
+        public readonly ConcurrentQueue<string> UsageLog = new ConcurrentQueue<string>();
 
         public SchoolServer(int port, string dataFile)
         {
@@ -159,6 +164,37 @@ namespace SchoolServer
                         return;
                     case "/portal":
                         Send(response, 200, "text/html", "<html><head><meta charset=\"UTF-8\"><title>Garronia ポータル</title></head><body><h1>ポータル</h1><p>クラス：" + HttpUtility.HtmlEncode(q["classId"]) + "</p></body></html>");
+                        return;
+                    case "/launcher/updateIpPortNoClass":
+                        // DaldeZa: the launcher's address and chosen class; a student's launcher finds its teacher's here
+                        launchers[q["userId"] ?? ""] = new JObject
+                        {
+                            ["userId"] = q["userId"], ["ipAddress"] = q["ipAddress"], ["portNo"] = int.Parse(q["portNo"] ?? "0"), ["classId"] = q["classId"]
+                        };
+                        Json(response, new JObject { ["returnCode"] = "0", ["message"] = "" });
+                        return;
+                    case "/launcher/teacherInfo":
+                        Json(response, new JObject
+                        {
+                            ["returnCode"] = "0", ["message"] = "",
+                            ["teacherList"] = new JArray(launchers.Values.Where(l => (string)l["classId"] == q["classId"]
+                                && Accounts().Any(a => (string)a["userId"] == (string)l["userId"] && (string)a["userKbn"] == "teacher")))
+                        });
+                        return;
+                    case "/digitalBoard/className":
+                        Json(response, new JObject
+                        {
+                            ["returnCode"] = "0", ["message"] = "",
+                            ["classList"] = new JArray(boardClassNames.Select(b => new JObject { ["accessPointId"] = b.Key, ["className"] = b.Value }))
+                        });
+                        return;
+                    case "/digitalBoard/updateClassName":
+                        boardClassNames[q["accessPointId"] ?? ""] = q["className"];
+                        Json(response, new JObject { ["returnCode"] = "0", ["message"] = "" });
+                        return;
+                    case "/log/saveUseOkuLinkFunctionLog":
+                        UsageLog.Enqueue(q["userId"] + " " + q["functionCode"] + " " + q["startTime"] + " " + q["endTime"]);
+                        Json(response, new JObject { ["returnCode"] = "0", ["message"] = "" });
                         return;
                     case "/authCheck":
                         Send(response, 200, "text/html", "<html><head><meta charset=\"UTF-8\"><title>Garronia 補助簿</title></head><body><h1>補助簿</h1></body></html>");
