@@ -9,7 +9,9 @@ dotnet build Garronia.slnx -nologo -v q >/dev/null
 out=bin/Debug/net48
 G=layout/Garronia
 rm -rf "$G"
-mkdir -p "$G"/{DaldeZa,OkuLink,AppUpdate,middle,RequiredComponentStarter}
+mkdir -p "$G"/{OkuLink,AppUpdate,middle,RequiredComponentStarter}
+# DaldeZa\DaldeZa.exe with its garronia.env (WPF: it cannot start under mono)
+cp -r 006_DaldeZa/$out "$G/DaldeZa"
 cp -r 004_StartManager/$out "$G/StartManager"
 cp -r 013_SettingTool/$out "$G/SettingTool"
 for mode in teacher child; do
