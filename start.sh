@@ -18,6 +18,8 @@ for mode in teacher child; do
     cp -r 007_GarroniaPortal/$out "$G/GarroniaPortal_$mode"
     cp 007_GarroniaPortal/env/$mode/garronia.env 007_GarroniaPortal/src/UpdaterExecuter/$out/UpdaterExecuter.exe* "$G/GarroniaPortal_$mode/"
 done
+# OkuLink (WPF: laid out, cannot start under mono) beside the installer's scripts
+cp -r 008_OkuLink/$out/. "$G/OkuLink/"
 cp -r 009_okulinkRegister/Garronia/. "$G/"
 
 stubs/chrome/register-chrome.sh
