@@ -265,7 +265,7 @@ namespace WmConvert
             }
             finally
             {
-                Marshal.ReleaseComObject(pEnum);
+                OkuLink.Utility.Camera.WmvCapture.Capture.ReleaseComObject(pEnum);
             }
             return g[0];
         }
@@ -515,17 +515,17 @@ namespace WmConvert
                 // Release COM objects (DMO wrapper filters are released when FilterGraph is released)
                 if (asfReader != null)
                 {
-                    Marshal.ReleaseComObject(asfReader);
+                    OkuLink.Utility.Camera.WmvCapture.Capture.ReleaseComObject(asfReader);
                     asfReader = null;
                 }
                 if (asfWriter != null)
                 {
-                    Marshal.ReleaseComObject(asfWriter);
+                    OkuLink.Utility.Camera.WmvCapture.Capture.ReleaseComObject(asfWriter);
                     asfWriter = null;
                 }
                 if (capGraph != null)
                 {
-                    Marshal.ReleaseComObject(capGraph);
+                    OkuLink.Utility.Camera.WmvCapture.Capture.ReleaseComObject(capGraph);
                     capGraph = null;
                 }
 
@@ -584,7 +584,7 @@ namespace WmConvert
             {
                 // Only the file sink is released here. The writer reference is returned to the
                 // caller.
-                Marshal.ReleaseComObject(asfFileSink);
+                OkuLink.Utility.Camera.WmvCapture.Capture.ReleaseComObject(asfFileSink);
             }
             return asfWriter;
         }
@@ -612,7 +612,7 @@ namespace WmConvert
 
                 if (m_FilterGraph != null)
                 {
-                    Marshal.ReleaseComObject(m_FilterGraph);
+                    OkuLink.Utility.Camera.WmvCapture.Capture.ReleaseComObject(m_FilterGraph);
                     m_FilterGraph = null;
                 }
             }
@@ -622,7 +622,7 @@ namespace WmConvert
 
             if (m_FilterGraph != null)
             {
-                Marshal.ReleaseComObject(m_FilterGraph);
+                OkuLink.Utility.Camera.WmvCapture.Capture.ReleaseComObject(m_FilterGraph);
                 m_FilterGraph = null;
             }
         }

@@ -84,7 +84,7 @@ namespace OkuLink.Utility.Camera {
         /// </summary>
         public new void Show() {
             // 位置サイズの調整
-            OkuLink.Control.WindowLogic.RECT rect = OkuLink.Control.WindowLogic.GetWindowRect(this.controlWindow);
+            RECT rect = OkuLink.Utility.WindowLogic.GetWindowRect(this.controlWindow);
             this.Left = rect.Left;
             this.Top = rect.Top;
             this.Width = controlWindow.Width;
@@ -120,7 +120,7 @@ namespace OkuLink.Utility.Camera {
                         LOGGER.Info("画面回転を縦長のまま停止");
                         Util.AutoRotationControllUtil.SetRotation(Util.AutoRotationControllUtil.ORIENTATION_PREFERENCE.ORIENTATION_PREFERENCE_PORTRAIT);
                     }
-                } catch (Exception e) {
+                } catch (System.Exception e) {
                     LOGGER.Info("画面回転停止処理でエラーが発生しましたが、他の処理に影響がないため処理を継続します。", e);
                 }
             }
@@ -147,7 +147,7 @@ namespace OkuLink.Utility.Camera {
                     // Show and Hide, a lock can stay in place, or a stale value can be written
                     // back.
                     Util.AutoRotationControllUtil.SetRotation(this.preRotatePreference);
-                } catch (Exception e) {
+                } catch (System.Exception e) {
                     LOGGER.Info("画面回転復帰処理でエラーが発生しましたが、他の処理に影響がないため処理を継続します。", e);
                 }
             }

@@ -114,7 +114,7 @@ namespace OkuLink.Utility.Camera
 
                 // Subscribes to later share state changes so the icons follow updates pushed from
                 // outside this page.
-                OkuLink.App.launcherPipe.ValueChangeEvent(new OkuLink.LauncherPipe.ValueChange(ValueChangeEvent));
+                OkuLink.App.launcherPipe.ValueChangeEvent(new OkuLink.Utility.LauncherPipe.ValueChange(ValueChangeEvent));
             }
 
             // Teachers never see the lock icon; they only see shared or not shared. For students,
@@ -435,7 +435,7 @@ namespace OkuLink.Utility.Camera
                     // date-numbered name, and once to a temp file whose path is handed to the
                     // host.
                     string picturePath = Environment.GetFolderPath(Environment.SpecialFolder.MyPictures);
-                    picturePath += OkuLink.Properties.Resources.SAVE_FILE_PATH;
+                    picturePath = Path.Combine(picturePath, OkuLink.Properties.Resources.SAVE_FILE_PATH);
                     LOGGER.Debug(LogAssister.GetLogMessage("撮影写真をカメラロールへ保存。保存パス：", picturePath));
                     if (!Directory.Exists(picturePath))
                     {
@@ -470,7 +470,7 @@ namespace OkuLink.Utility.Camera
                     // There is no upper bound on the wait.
                     while (true)
                     {
-                        if (File.Exists(tempPath))
+                        if (System.IO.File.Exists(tempPath))
                         {
                             Thread.Sleep(50);
                             break;
@@ -480,7 +480,7 @@ namespace OkuLink.Utility.Camera
 
                     photoPathList.Add(tempPath);
                 }
-                catch (Exception ex)
+                catch (System.Exception ex)
                 {
                     messageWindow.Show(ex.Message);
                 }
@@ -557,7 +557,7 @@ namespace OkuLink.Utility.Camera
 
             string saveFile = savePath + "\\" + DateTime.Now.ToString("yyyyMMdd") + "_" + (fileCount + 1).ToString("D4") + ".jpeg";
             int i = 2;
-            while (File.Exists(saveFile))
+            while (System.IO.File.Exists(saveFile))
             {
                 saveFile = savePath + "\\" + DateTime.Now.ToString("yyyyMMdd") + "_" + (fileCount + i).ToString("D4") + ".jpeg";
                 i++;

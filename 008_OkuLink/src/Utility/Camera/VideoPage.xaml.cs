@@ -468,7 +468,7 @@ namespace OkuLink.Utility.Camera {
             videoSavePath = FileUtil.getContentsFolderPath(videoMaterialName, 5, OwnerWindow.getLicenseCode());
             // Moves the mp4 into the contents folder under a fresh GUID name. The temporary mp4 no
             // longer exists after this line.
-            File.Move(mp4MediaFile, videoSavePath);
+            System.IO.File.Move(mp4MediaFile, videoSavePath);
 
             //カメラのプレビュー表示を再開する
             if (playerWindow.wfhPictureBox.Visibility == System.Windows.Visibility.Hidden) {
@@ -500,7 +500,7 @@ namespace OkuLink.Utility.Camera {
             // contents folder happens afterwards.
             SendVideoInfoToWebA(videoMaterialName, thumbnailName, tmpPath, size.ToString(), false, duration);
             string thumbnaleFilePath = FileUtil.getContentsFolderPath(thumbnailName, 4, OwnerWindow.getLicenseCode());
-            File.Copy(tmpPath, thumbnaleFilePath);
+            System.IO.File.Copy(tmpPath, thumbnaleFilePath);
 
             // モバイル出力連携用
             string userAgent = UpdateUserAgent();
@@ -662,7 +662,7 @@ namespace OkuLink.Utility.Camera {
             StringBuilder appPath = new StringBuilder();
             appPath.Append(FileUtil.getExecutingDirector());
             appPath.Append("\\middle\\ffmpeg\\ffmpeg.exe");
-            if (!File.Exists(appPath.ToString())) {
+            if (!System.IO.File.Exists(appPath.ToString())) {
                 throw new System.Exception("動画エンコードできません。エンコード用コマンドファイルが存在しません。");
             }
 
@@ -912,7 +912,7 @@ namespace OkuLink.Utility.Camera {
             LOGGER.Debug("basePath：" + basePath);
             LOGGER.Debug("cameraRoll：" + cameraRoll);
 
-            File.Copy(basePath, cameraRoll);
+            System.IO.File.Copy(basePath, cameraRoll);
         }
 
         /// <summary>

@@ -143,7 +143,7 @@ namespace OkuLink.Utility.MediaPlaying
             // 6 is passed to the folder lookup as given. When the file already exists, it plays
             // without downloading.
             mediaFile = FileUtil.getContentsFolderPath(voiceId, 6, licenseCode);
-            if (File.Exists(mediaFile))
+            if (System.IO.File.Exists(mediaFile))
             {
                 // Simulates a tap on Play. MouseUp acts only when the same image got the
                 // MouseDown, so both calls are needed and their order matters.
@@ -152,6 +152,7 @@ namespace OkuLink.Utility.MediaPlaying
                 return;
             }
             string savePath = FileUtil.getSystemTemporaryFolder() + voiceId;
+            mediaFile = savePath;
             this.downloadClient.DownloadFileAsync(new Uri(this.mediaUrl, UriKind.Absolute), savePath);
         }
 

@@ -135,15 +135,15 @@ namespace OkuLink.Utility.MediaPlaying
             // folder.
             mediaFile = FileUtil.getContentsFolderPath(videoId, 5, licenseCode);
 
-            if (File.Exists(mediaFile))
+            if (System.IO.File.Exists(mediaFile))
             {
                 InitMediaElement();
             }
             else
             {
                 String t = FileUtil.getSystemTemporaryFolder() + videoId;
-                // The download goes to the temp folder, but InitMediaElement opens mediaFile, the
-                // contents-folder path.
+                // The download goes to the temp folder, and InitMediaElement opens it from there.
+                mediaFile = t;
                 downloadClient.DownloadFileAsync(new Uri(mediaUrl, UriKind.Absolute), t);
             }
         }

@@ -127,25 +127,25 @@ namespace OkuLink.Utility.Camera.WmvCapture
 
             if (m_capGraph != null)
             {
-                Marshal.ReleaseComObject(m_capGraph);
+                ReleaseComObject(m_capGraph);
                 m_capGraph = null;
             }
 
             if (m_pRenderer != null)
             {
-                Marshal.ReleaseComObject(m_pRenderer);
+                ReleaseComObject(m_pRenderer);
                 m_pRenderer = null;
             }
 
             if (m_VidControl != null)
             {
-                Marshal.ReleaseComObject(m_VidControl);
+                ReleaseComObject(m_VidControl);
                 m_VidControl = null;
             }
 
             if (m_ivw != null)
             {
-                Marshal.ReleaseComObject(m_ivw);
+                ReleaseComObject(m_ivw);
                 m_ivw = null;
             }
 
@@ -458,7 +458,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
                         DsError.ThrowExceptionForHR(m_FilterGraph.AddFilter(m_pRenderer, "Renderer"));
                         break;
                     default:
-                        m_pRenderer = (IBaseFilter)(new EnhancedVideoRenderer());
+                        m_pRenderer = (IBaseFilter)(new MediaFoundation.EVR.EnhancedVideoRenderer());
                         DsError.ThrowExceptionForHR(m_FilterGraph.AddFilter(m_pRenderer, "EVR Renderer"));
                         InitializeEVR(m_pRenderer, 1, out m_Disp, hControl);
                         break;
@@ -540,7 +540,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
                     m_ivw = m_FilterGraph as IVideoWindow;
                     m_ivw.SetWindowPosition(0, 0, width, height);
                 }
-                else if (!(m_pRenderer is EnhancedVideoRenderer))
+                else if (!(m_pRenderer is MediaFoundation.EVR.EnhancedVideoRenderer))
                 {
                     // Configure the filter
                     ConfigVideoWindow(hControl);
@@ -555,24 +555,24 @@ namespace OkuLink.Utility.Camera.WmvCapture
             {
                 if (capFilter != null)
                 {
-                    Marshal.ReleaseComObject(capFilter);
+                    ReleaseComObject(capFilter);
                     capFilter = null;
                 }
                 // The graph keeps its own reference to the grabber, so it stays in the graph and
                 // keeps calling BufferCB after this release.
                 if (m_sampGrabber != null)
                 {
-                    Marshal.ReleaseComObject(m_sampGrabber);
+                    ReleaseComObject(m_sampGrabber);
                     m_sampGrabber = null;
                 }
                 if (pOut != null)
                 {
-                    Marshal.ReleaseComObject(pOut);
+                    ReleaseComObject(pOut);
                     pOut = null;
                 }
                 if (pOut2 != null)
                 {
-                    Marshal.ReleaseComObject(pOut2);
+                    ReleaseComObject(pOut2);
                     pOut2 = null;
                 }
             }
@@ -612,7 +612,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
                 // Only this reference is released; the graph still holds the writer.
                 if (AsfWriter != null)
                 {
-                    Marshal.ReleaseComObject(AsfWriter);
+                    ReleaseComObject(AsfWriter);
                     AsfWriter = null;
                 }
             }
@@ -631,7 +631,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
             Marshal.ThrowExceptionForHR(capGraph.SetOutputFileName(MediaSubType.Asf, szOutputFileName, out asf, out FileSink));
             try
             {
-                IConfigAsfWriter iconfig = asf as IConfigAsfWriter;
+                WindowsMediaLib.IConfigAsfWriter iconfig = asf as WindowsMediaLib.IConfigAsfWriter;
                 IWMProfileManager wmpMgr = null;
                 WMUtils.WMCreateProfileManager(out wmpMgr);
                 IWMProfile profile = null;
@@ -640,7 +640,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
             }
             finally
             {
-                Marshal.ReleaseComObject(FileSink);
+                ReleaseComObject(FileSink);
             }
 
             return asf;
@@ -658,17 +658,17 @@ namespace OkuLink.Utility.Camera.WmvCapture
                 }
                 if (m_VidControl != null)
                 {
-                    Marshal.ReleaseComObject(m_VidControl);
+                    ReleaseComObject(m_VidControl);
                     m_VidControl = null;
                 }
                 if (m_FilterGraph != null)
                 {
-                    Marshal.ReleaseComObject(m_FilterGraph);
+                    ReleaseComObject(m_FilterGraph);
                     m_FilterGraph = null;
                 }
                 if (m_pPreview != null)
                 {
-                    Marshal.ReleaseComObject(m_pPreview);
+                    ReleaseComObject(m_pPreview);
                     m_pPreview = null;
                 }
             }
@@ -779,7 +779,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
             }
             catch
             {
-                Marshal.ReleaseComObject(o);
+                ReleaseComObject(o);
                 throw;
             }
 
@@ -809,6 +809,18 @@ namespace OkuLink.Utility.Camera.WmvCapture
         #endregion 設定値用関数・プロパティ
 
         private Guid m_clsidPresenter = Guid.Empty;
+
+        /// <summary>
+        /// Releases the reference of a COM object; a filter that is no COM object (the managed
+        /// stand-ins) holds none.
+        /// </summary>
+        internal static void ReleaseComObject(object o)
+        {
+            if (Marshal.IsComObject(o))
+            {
+                Marshal.ReleaseComObject(o);
+            }
+        }
 
 
         /// <summary>
@@ -996,7 +1008,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
         {
             // Only BufferCB is selected in ConfigureSampleGrabber, so this does nothing but
             // release the sample.
-            Marshal.ReleaseComObject(pSample);
+            ReleaseComObject(pSample);
             return 0;
         }
 

@@ -15,7 +15,6 @@ using System.Windows.Threading;
 using System.Threading;
 using Microsoft.Win32;
 using System.Windows.Interop;
-using OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow.XAMLCodeBehind;
 using System.Windows.Media.Effects;
 
 namespace OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow

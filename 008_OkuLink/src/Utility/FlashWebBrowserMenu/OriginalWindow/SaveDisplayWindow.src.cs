@@ -14,10 +14,8 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow
     using System.Windows.Markup;
     using System.Windows.Media.Animation;
 
-    public class SaveDisplayWindow : Window, IComponentConnector
+    public partial class SaveDisplayWindow : Window
     {
-        internal StackPanel stackPanel;
-        private bool _contentLoaded;
         public static string lastSavedFilePath;
         private bool savingFlg = true;
 
@@ -70,37 +68,6 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow
                 this.savingFlg = false;
                 MessageBox.Show(exception.ToString());
             }
-        }
-
-        [DebuggerNonUserCode, GeneratedCode("PresentationBuildTasks", "4.0.0.0")]
-        public void InitializeComponent()
-        {
-            if (!this._contentLoaded)
-            {
-                this._contentLoaded = true;
-                Uri resourceLocator = new Uri("/OkuLink;component/utility/flashwebbrowsermenu/originalwindow/savedisplaywindow.xaml", UriKind.Relative);
-                Application.LoadComponent(this, resourceLocator);
-            }
-        }
-
-        [GeneratedCode("PresentationBuildTasks", "4.0.0.0"), EditorBrowsable(EditorBrowsableState.Never), DebuggerNonUserCode]
-        void IComponentConnector.Connect(int connectionId, object target)
-        {
-            switch (connectionId)
-            {
-                case 1:
-                    ((SaveDisplayWindow)target).Loaded += new RoutedEventHandler(this.Window_Loaded);
-                    return;
-
-                case 2:
-                    ((Storyboard)target).Completed += new EventHandler(this.Storyboard_Completed);
-                    return;
-
-                case 3:
-                    this.stackPanel = (StackPanel)target;
-                    return;
-            }
-            this._contentLoaded = true;
         }
     }
 }

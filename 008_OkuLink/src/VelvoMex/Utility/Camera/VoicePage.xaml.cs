@@ -13,10 +13,9 @@ using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using Microsoft.Win32;
 using log4net;
-using VelvoMex.Base.Message;
 using System.Drawing.Imaging;
 
-namespace VelvoMex.Utility.Camera
+namespace OkuLink.Utility.Camera
 {
     /// <summary>
     /// VoicePage.xaml の相互作用ロジック
@@ -64,7 +63,7 @@ namespace VelvoMex.Utility.Camera
         private bool isThumbDraging = false;
 
         /// <summary>共有ウィンドウ</summary>
-        private VelvoMex.Utility.Camera.CameraControl OwnerWindow = null;
+        private OkuLink.Utility.Camera.CameraControl OwnerWindow = null;
 
         /// <summary>決定ボタンが押下可能かどうかを判定するフラグ True:押下可能</summary>
         private bool isCanPutMedia = false;
@@ -93,7 +92,7 @@ namespace VelvoMex.Utility.Camera
         /// <summary>
         /// コンストラクタ
         /// </summary>
-        public VoicePage(VelvoMex.Utility.Camera.CameraControl OwnerWindow)
+        public VoicePage(OkuLink.Utility.Camera.CameraControl OwnerWindow)
         {
             InitializeComponent();
             this.OwnerWindow = OwnerWindow;
@@ -330,7 +329,7 @@ namespace VelvoMex.Utility.Camera
                 }
 
             }
-            catch (Exception ex)
+            catch (System.Exception ex)
             {
                 MessageBox.Show(ex.Message);
             }
@@ -453,11 +452,11 @@ namespace VelvoMex.Utility.Camera
 
             // カメラロール用音声ファイル作成
             string newCameraRollMediaPath = FileUtil.getCameraRollNewVoiceFilePath();
-            File.Copy(this.mediaFile, newCameraRollMediaPath);
+            System.IO.File.Copy(this.mediaFile, newCameraRollMediaPath);
 
             // データ送信用音声ファイル作成
             string filepath = FileUtil.getContentsFolderPath(mediaId, 6, OwnerWindow.getLicenseCode());
-            File.Copy(this.mediaFile, filepath);
+            System.IO.File.Copy(this.mediaFile, filepath);
 
             // ファイル名取得
             string fileName = Path.GetFileNameWithoutExtension(this.mediaFile);
@@ -601,7 +600,7 @@ namespace VelvoMex.Utility.Camera
             {
                 if (cnt > 100)
                 {
-                    throw new Exception("音声ファイル圧縮に失敗しました。ソース音声ファイルが存在しません。");
+                    throw new System.Exception("音声ファイル圧縮に失敗しました。ソース音声ファイルが存在しません。");
                 }
                 cnt ++;
                 System.Threading.Thread.Sleep(300);
@@ -616,9 +615,9 @@ namespace VelvoMex.Utility.Camera
             cmd.Append(FileUtil.getExecutingDirector());
             cmd.Append(@"\middle\ffmpeg\ffmpeg.exe");
 
-            if (!File.Exists(cmd.ToString()))
+            if (!System.IO.File.Exists(cmd.ToString()))
             {
-                throw new Exception("音声エンコードできません。エンコード用コマンドファイルが存在しません。");
+                throw new System.Exception("音声エンコードできません。エンコード用コマンドファイルが存在しません。");
             }
 
 
@@ -667,7 +666,7 @@ namespace VelvoMex.Utility.Camera
 
         private bool ExistsTmpFile()
         {
-            return File.Exists(this.mediaTmpFile);
+            return System.IO.File.Exists(this.mediaTmpFile);
         }
 
         /// <summary>
@@ -1078,13 +1077,13 @@ namespace VelvoMex.Utility.Camera
         /// </summary>
         private string UpdateUserAgent()
         {
-            VelvoMex.Dto.LoginDto loginDto = OwnerWindow.baseWindow.GetLoginDto();
+            OkuLink.Dto.LoginDto loginDto = OwnerWindow.baseWindow.GetLoginDto();
             // Fields are separated by tabs in the order user id, token, class id, after the fixed
             // prefix.
-            string mesL = loginDto.loginUserId + "\t" + SecurityLogic.CreateVelvoMexToken(loginDto) + "\t" + loginDto.selectedClassId;
+            string mesL = loginDto.loginUserId + "\t" + SecurityLogic.CreateOkuLinkToken(loginDto) + "\t" + loginDto.selectedClassId;
 
             // ユーザエージェント
-            return "VelvoMex_FX" + "\t" + mesL;
+            return "OkuLink_FX" + "\t" + mesL;
         }
 
         /// <summary>

@@ -4,15 +4,16 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.Common.Enum
 {
     /// <summary>
     /// ペンのサイズ
+    /// Values are the sizes themselves, so casting to int gives 10, 20 or 30 directly.
     /// </summary>
-    enum PenSizeEnum
+    public enum PenSizeEnum
     {
         /// <summary>小</summary>
-        small,
+        small = 10,
         /// <summary>中</summary>
-        middle,
+        middle = 20,
         /// <summary>大</summary>
-        large
+        large = 30
     }
     static class PenSizeEnumEx
     {

@@ -4,9 +4,11 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.Common.Enum
 {
     /// <summary>
     /// フラッシュブラウザ上のペンウィンドウの接続ボタンメニュー
+    /// notSelect is 0, so a default TopMenuEnum means no entry is selected.
     /// </summary>
-    enum TopMenuEnum
+    public enum TopMenuEnum
     {
+        notSelect = 0,
         /// <summary>OKU-LINK</summary>
         okuLink,
         /// <summary>ペン</summary>

@@ -1,0 +1,143 @@
+using System;
+using System.Diagnostics;
+using System.Drawing;
+using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Threading;
+using OkuLink.Utility;
+using OkuLink.Utility.Camera.Exception;
+using OkuLink.Utility.Camera.WmvCapture;
+using Xunit;
+
+namespace OkuLink.Tests
+{
+    /// <summary>
+    /// The camera's DirectShow graph (WmvCapture.Capture) as CameraViewer drives it, on the stand-in
+    /// camera and microphone (stubs/DirectShowLib). One class: the device counts are process-wide.
+    /// </summary>
+    public class MediaCaptureTests
+    {
+        public MediaCaptureTests()
+        {
+            OkuLinkSettings.Init();
+        }
+
+        [Fact]
+        public void Preview_AutomaticFormat_IsTheFirstListedOne_AndSnapGivesItsFrame()
+        {
+            // Index 0 means automatic: the stand-in's first format (NV12) is not in OkuLink's list.
+            using (var camera = new Capture(0, 0, 0, null))
+            {
+                camera.StartPreview();
+                Assert.True(camera.IsRunning());
+                byte[] frame = Snap(camera, new Size(640, 480));
+                // Bottom-up BGR rows: the first row is the picture's bottom (green 255), the last its
+                // top (green 0); blue grows left to right. Only the moving white bar differs.
+                int stride = 640 * 3, top = stride * 479, bar = 0;
+                for (int x = 0; x < 640; x++)
+                {
+                    if (frame[x * 3 + 2] == 255) { bar++; continue; }
+                    Assert.Equal(x * 255 / 639, frame[x * 3]);
+                    Assert.Equal(255, frame[x * 3 + 1]);
+                    Assert.Equal(0, frame[top + x * 3 + 1]);
+                }
+                Assert.InRange(bar, 1, 8);
+            }
+        }
+
+        /// <summary>
+        /// Snap's picture: a bitmap on the capture's buffer, read here from the buffer itself
+        /// (libgdiplus reads 24-bit bitmaps on a caller's buffer as 32-bit).
+        /// </summary>
+        private static byte[] Snap(Capture camera, Size size)
+        {
+            using (Bitmap photo = camera.Snap())
+            {
+                Assert.Equal(size, photo.Size);
+                var buffer = (IntPtr)typeof(Capture).GetField("m_ipBuffer", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(camera);
+                var bytes = new byte[size.Width * size.Height * 3];
+                Marshal.Copy(buffer, bytes, 0, bytes.Length);
+                return bytes;
+            }
+        }
+
+        [Fact]
+        public void Resolution_ForPhoto_IsTheLargestWithin1280x720_AndTheCaptureDeliversIt()
+        {
+            int index, min;
+            using (var camera = new Capture(0, 0, 0, null))
+            {
+                index = camera.GetResolutionIndex(1280, 720);
+                min = camera.GetMinResolutionIndex();
+                Assert.Equal(new Size(1280, 720), camera.GetCameraResolution(index));
+                Assert.Equal(new Size(320, 240), camera.GetCameraResolution(min));
+            }
+            using (var camera = new Capture(0, index, 0, null))
+            {
+                camera.StartPreview();
+                Snap(camera, new Size(1280, 720));
+            }
+        }
+
+        [Fact]
+        public void NoMicrophone_IsACameraError_EvenForPhotos()
+        {
+            Environment.SetEnvironmentVariable("GARRONIA_MICS", "0");
+            try
+            {
+                Assert.Throws<CamException>(() => new Capture(0, 0, 0, null));
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("GARRONIA_MICS", null);
+            }
+        }
+
+        [Fact]
+        public void Record_WritesTheAsfOfTheProfile_AndSnapIsRefusedMeanwhile()
+        {
+            string file = Path.Combine(Path.GetTempPath(), "okulink-rec-" + Guid.NewGuid().ToString("N") + ".asf");
+            try
+            {
+                using (var camera = new Capture(0, 0, 0, null))
+                {
+                    camera.StartPreview();
+                    // VideoPage's low quality: 320 px wide at 300 kbps.
+                    var profile = new PrxProfile();
+                    profile.change_video(320, 240, 300000);
+                    profile.change_audio(128040);
+                    camera.Start(file, profile.ProfileData());
+                    Assert.Null(camera.Snap());
+                    Thread.Sleep(1500);
+                }
+                string info = Probe(file);
+                Assert.Contains("codec_type=video", info);
+                Assert.Contains("width=320", info);
+                Assert.Contains("height=240", info);
+                Assert.Contains("codec_type=audio", info);
+                Assert.Contains("channels=2", info);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
+        internal static string Probe(string file)
+        {
+            Assert.True(File.Exists(file), file);
+            var psi = new ProcessStartInfo("ffprobe", "-v error -show_entries stream=codec_type,width,height,channels:format=duration -of default=nw=1 \"" + file + "\"")
+            {
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+            };
+            using (var p = Process.Start(psi))
+            {
+                string output = p.StandardOutput.ReadToEnd();
+                p.WaitForExit();
+                return output;
+            }
+        }
+    }
+}
