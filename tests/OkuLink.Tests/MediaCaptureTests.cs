@@ -124,6 +124,34 @@ namespace OkuLink.Tests
             }
         }
 
+        [Fact]
+        public void VoiceRecorder_RecordsAWavAsLongAsItRan_AndIgnoresASecondStart()
+        {
+            // The voice page's recorder (winmm MCI; stubs/winmm under mono): 16 kHz mono 16-bit.
+            string file = Path.Combine(Path.GetTempPath(), "okulink-voice-" + Guid.NewGuid().ToString("N") + ".wav");
+            try
+            {
+                var recorder = OkuLink.Utility.Camera.VoiceRecorder.GetInstance();
+                var watch = Stopwatch.StartNew();
+                recorder.StartRecord();
+                recorder.StartRecord();
+                Thread.Sleep(1000);
+                // Quotes in the name are dropped, as the MCI save command quotes it.
+                recorder.StopRecord(file.Replace("okulink-", "okulink\"-"));
+                double ran = watch.Elapsed.TotalSeconds;
+                byte[] wav = File.ReadAllBytes(file);
+                Assert.Equal(1, BitConverter.ToInt16(wav, 22));
+                Assert.Equal(16000, BitConverter.ToInt32(wav, 24));
+                Assert.Equal(16, BitConverter.ToInt16(wav, 34));
+                double seconds = BitConverter.ToInt32(wav, 40) / 32000.0;
+                Assert.InRange(seconds, 0.9, ran);
+            }
+            finally
+            {
+                File.Delete(file);
+            }
+        }
+
         internal static string Probe(string file)
         {
             Assert.True(File.Exists(file), file);

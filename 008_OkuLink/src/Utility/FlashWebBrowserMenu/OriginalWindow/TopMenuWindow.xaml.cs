@@ -47,8 +47,8 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow
             _penForm.Width = flashWebPage.ActualWidth;
             _penForm.Height = flashWebPage.ActualHeight;
             _penForm.Show();
+            _penForm.FormTransparent();
 
-            placeMainMenu();
             changeMirroringIcon();
             if (loginDto.teacherFlag)
             {
@@ -63,8 +63,26 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow
         {
             closePanel();
             _penForm.FormTransparent();
-            Left = flashWebPage.Left + flashWebPage.ActualWidth - ActualWidth;
             Top = flashWebPage.Top;
+            alignRight();
+        }
+
+        /// <summary>
+        /// 右端をビューアの右端に揃える（パネルの開閉で幅が変わっても）
+        /// </summary>
+        private void alignRight()
+        {
+            Left = flashWebPage.Left + flashWebPage.ActualWidth - ActualWidth;
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            placeMainMenu();
+        }
+
+        private void Window_SizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            alignRight();
         }
 
         /// <summary>
