@@ -27,7 +27,9 @@ namespace OkuLink.Tests
         public void Preview_AutomaticFormat_IsTheFirstListedOne_AndSnapGivesItsFrame()
         {
             // Index 0 means automatic: the stand-in's first format (NV12) is not in OkuLink's list.
-            using (var camera = new Capture(0, 0, 0, null))
+            // The preview goes to a picture box, as in CameraViewer (the ini's renderer: EVR).
+            using (var box = new System.Windows.Forms.PictureBox { Width = 640, Height = 360 })
+            using (var camera = new Capture(0, 0, 0, box))
             {
                 camera.StartPreview();
                 Assert.True(camera.IsRunning());
