@@ -12,6 +12,10 @@ rm -rf "$G"
 mkdir -p "$G"/{OkuLink,AppUpdate,middle,RequiredComponentStarter}
 # DaldeZa\DaldeZa.exe with its garronia.env (WPF: it cannot start under mono)
 cp -r 006_DaldeZa/$out "$G/DaldeZa"
+# the digital-board mirroring tool's stand-in beside the install, DaldeZa's DigitalBoardMirrorAppDir pointing at it
+rm -rf layout/mirrorApp
+cp -r stubs/MirrorApp/$out layout/mirrorApp
+sed -i "s|<value>.*mirrorApp.*</value>|<value>$PWD/layout/mirrorApp/</value>|" "$G/DaldeZa/DaldeZa.exe.config"
 cp -r 004_StartManager/$out "$G/StartManager"
 cp -r 013_SettingTool/$out "$G/SettingTool"
 for mode in teacher child; do

@@ -84,6 +84,23 @@ namespace DaldeZa
         }
 
         /// <summary>
+        /// モニタリング画面を表示する（閉じられていれば開き直す）。OkuLinkの要求とランチャーのメニューから
+        /// </summary>
+        public static void showLiveMonitoringWindow()
+        {
+            invokeWindow(() =>
+            {
+                if (_liveMonitoringWindow == null || _liveMonitoringWindow.isClosed)
+                {
+                    _liveMonitoringWindow = new LiveMonitoringWindow();
+                    _liveMonitoringWindow.Show();
+                }
+                _liveMonitoringWindow.Activate();
+                _screenShareServerWindow.changeStatus();
+            });
+        }
+
+        /// <summary>
         /// 起動引数（key:value をスペース区切り）を読む
         /// </summary>
         public static Dictionary<string, string> parseArguments(string[] args)

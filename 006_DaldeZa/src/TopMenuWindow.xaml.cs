@@ -25,11 +25,12 @@ namespace DaldeZa
         }
 
         /// <summary>
-        /// ログイン後：電子黒板を使う教師にだけメニューを表示する
+        /// ログイン後：教師にだけメニューを表示する（電子黒板は使う場合だけ）
         /// </summary>
         public void changeStatus()
         {
-            Visibility = App.loginUser != null && App.loginUser.isTeacher() && App.digitalBardUseFlg == "1" ? Visibility.Visible : Visibility.Hidden;
+            Visibility = App.loginUser != null && App.loginUser.isTeacher() ? Visibility.Visible : Visibility.Hidden;
+            btn_digitalBoard.Visibility = App.digitalBardUseFlg == "1" ? Visibility.Visible : Visibility.Collapsed;
         }
 
         /// <summary>
@@ -38,6 +39,14 @@ namespace DaldeZa
         private void btn_digitalBoard_Click(object sender, RoutedEventArgs e)
         {
             new DigitalBoardSelectWindow();
+        }
+
+        /// <summary>
+        /// モニタリング画面（OkuLinkから開く場合と同じ）
+        /// </summary>
+        private void btn_monitoring_Click(object sender, RoutedEventArgs e)
+        {
+            App.showLiveMonitoringWindow();
         }
 
         /// <summary>

@@ -181,6 +181,17 @@ namespace SchoolServer
                                 && Accounts().Any(a => (string)a["userId"] == (string)l["userId"] && (string)a["userKbn"] == "teacher")))
                         });
                         return;
+                    case "/launcher/classMemberInfo":
+                        // DaldeZa: the members of a class (the teacher's monitoring window shows its children)
+                        Json(response, new JObject
+                        {
+                            ["returnCode"] = "0", ["message"] = "",
+                            ["childList"] = new JArray(Accounts().Where(a => (string)a["classId"] == q["classId"]).Select(a => new JObject
+                            {
+                                ["userId"] = a["userId"], ["userKbn"] = a["userKbn"], ["attendNo"] = a["attendNo"], ["fullname"] = a["fullname"]
+                            }))
+                        });
+                        return;
                     case "/digitalBoard/className":
                         Json(response, new JObject
                         {

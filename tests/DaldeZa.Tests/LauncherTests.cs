@@ -27,11 +27,17 @@ namespace DaldeZa.Tests
     {
         static readonly string selectClassFile = Common.Util.EnvPropertyGetter.getAppSettingSaveDirPath() + "selectClass";
 
-        /// <summary>The launcher's state as App startup leaves it, its env file pointing at the school server.</summary>
-        static LauncherServerEndpoint StartLauncher(int schoolPort)
+        /// <summary>The launcher's env file pointing at the school server.</summary>
+        internal static void UseSchool(int schoolPort)
         {
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "garronia.env"),
                 "GARRONIA_HTTP_HOST_NAME=\"http://127.0.0.1:" + schoolPort + "\"\r\nGARRONIA_CONTEXT_NAME=\"/seed\"\r\n");
+        }
+
+        /// <summary>The launcher's state as App startup leaves it, its env file pointing at the school server.</summary>
+        static LauncherServerEndpoint StartLauncher(int schoolPort)
+        {
+            UseSchool(schoolPort);
             File.Delete(selectClassFile);
             App.loginFlg = false;
             App.loginUser = null;

@@ -50,10 +50,10 @@ namespace DaldeZa.Tests
             try
             {
                 var client = new RecordingMonitoringClientEndpoint("127.0.0.1", server.getPort());
-                bool opened = false, closed = false;
-                client.onOpenEvent += (s, e) => opened = true;
+                bool closed = false;
                 client.onCloseEvent += (s, e) => closed = true;
-                Until.met(() => opened, "tile connected");
+                // the endpoint connects in its constructor: its open may come before a handler is added
+                Until.met(() => client.isOpen(), "tile connected");
 
                 client.setQuality(50);
                 client.setDisplayUpdateMillis(100);

@@ -89,16 +89,7 @@ namespace DaldeZa.Endpoint
                 else if (OkuStartMonitoringMessage.equalKind(message))
                 {
                     App.monitoringStartedFromOkulinkFlg = true;
-                    App.invokeWindow(() =>
-                    {
-                        if (App._liveMonitoringWindow == null || App._liveMonitoringWindow.isClosed)
-                        {
-                            App._liveMonitoringWindow = new LiveMonitoringWindow();
-                            App._liveMonitoringWindow.Show();
-                        }
-                        App._liveMonitoringWindow.Activate();
-                        App._screenShareServerWindow.changeStatus();
-                    });
+                    App.showLiveMonitoringWindow();
                 }
                 else if (OkuStartDigitalBoardMirroringMessage.equalKind(message))
                 {

@@ -22,4 +22,9 @@ namespace System.Windows.Controls
     public class Button
     {
     }
+
+    /// <summary>the type of MessageWindow's message text (the mirroring logic shows MessageWindow on errors)</summary>
+    public class TextBlock
+    {
+    }
 }
