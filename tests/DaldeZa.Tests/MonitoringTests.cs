@@ -52,8 +52,11 @@ namespace DaldeZa.Tests
                 var client = new RecordingMonitoringClientEndpoint("127.0.0.1", server.getPort());
                 bool closed = false;
                 client.onCloseEvent += (s, e) => closed = true;
-                // the endpoint connects in its constructor: its open may come before a handler is added
+                // the endpoint connects in its constructor; ChildDispGrid adds its open handler after that
                 Until.met(() => client.isOpen(), "tile connected");
+                bool opened = false;
+                client.onOpenEvent += (s, e) => opened = true;
+                Assert.True(opened, "an open handler added after the open is still told");
 
                 client.setQuality(50);
                 client.setDisplayUpdateMillis(100);

@@ -13,8 +13,21 @@ namespace DaldeZa.Endpoint
     /// </summary>
     public class MonitoringClientEndpoint : ClientEndpoint
     {
-        /// <summary>接続時</summary>
-        public event EventHandler onOpenEvent = (s, e) => { };
+        private EventHandler onOpenHandlers = (s, e) => { };
+
+        /// <summary>接続時（コンストラクタで接続を始めるため、接続済みで登録された場合はすぐ呼ぶ）</summary>
+        public event EventHandler onOpenEvent
+        {
+            add
+            {
+                onOpenHandlers += value;
+                if (isOpen())
+                {
+                    value(this, EventArgs.Empty);
+                }
+            }
+            remove { onOpenHandlers -= value; }
+        }
 
         /// <summary>切断時</summary>
         public event EventHandler onCloseEvent = (s, e) => { };
@@ -111,7 +124,7 @@ namespace DaldeZa.Endpoint
             {
                 stopReceive();
             }
-            onOpenEvent(this, e);
+            onOpenHandlers(this, e);
         }
 
         /// <summary>
