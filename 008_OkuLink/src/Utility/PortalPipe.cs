@@ -202,7 +202,6 @@ namespace OkuLink.Utility
                 {
                     webSocket.Close();
                 }
-                webSocket.Dispose();
             }
             webSocket = null;
         }
