@@ -25,26 +25,21 @@ namespace OkuLink.Tests
             }
         }
 
-        private static WebSocketServer Portal(ConcurrentQueue<string> received, string answer, out int port)
+        private static void StartInside()
         {
-            port = FreeTcpPort();
+            var received = new ConcurrentQueue<string>();
+            int port = FreeTcpPort();
             var server = new WebSocketServer();
             server.Setup(new RootConfig(), new ServerConfig { Ip = "127.0.0.1", Port = port, MaxConnectionNumber = 100 });
             server.NewMessageReceived += (session, message) =>
             {
                 received.Enqueue(message);
-                if (message.Contains("okulink-start")) session.Send(answer);
+                if (message.Contains("okulink-start"))
+                {
+                    session.Send("{\"userId\" : \"u01\", \"apSessionId\" : \"s1\", \"launcherPortNo\" : \"4567\", \"classId\" : \"3\", \"offlineLoginFlg\" : true}");
+                }
             };
             Assert.True(server.Start());
-            return server;
-        }
-
-        private static void StartInside()
-        {
-            OkuLinkSettings.Init();
-            var received = new ConcurrentQueue<string>();
-            WebSocketServer server = Portal(received,
-                "{\"userId\" : \"u01\", \"apSessionId\" : \"s1\", \"launcherPortNo\" : \"4567\", \"classId\" : \"3\", \"offlineLoginFlg\" : true}", out int port);
             try
             {
                 MainWindow window = BareMainWindow.Create(new LoginDto());
