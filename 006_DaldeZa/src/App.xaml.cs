@@ -90,6 +90,11 @@ namespace DaldeZa
         {
             invokeWindow(() =>
             {
+                // クラス未選択ではモニタリングする児童がいない
+                if (selectedClass == null)
+                {
+                    return;
+                }
                 if (_liveMonitoringWindow == null || _liveMonitoringWindow.isClosed)
                 {
                     _liveMonitoringWindow = new LiveMonitoringWindow();

@@ -73,14 +73,14 @@ namespace DaldeZa.Tests
                     // as App startup does with portal-port: launcher-started to the portal, which answers with login-completed
                     App.portalClientEndpoint = new PortalClientEndpoint("127.0.0.1", portalPort, new LauncherStartedMessage("127.0.0.1", launcher.getPort()).toJson());
                     // the launcher's start-web-portal makes the portal open its page of the launcher's class
-                    Assert.Contains("classId=c12", portal.WaitArgs("chrome", 2, 30000)[1]);
+                    Assert.Contains("classId=102", portal.WaitArgs("chrome", 2, 30000)[1]);
                     Assert.True(App.loginFlg);
                     Assert.Equal("t001", App.loginUser.userId);
                     Assert.True(App.loginUser.isTeacher());
-                    Assert.Contains(App.gradeClassList, grade => grade.classList.Any(c => c.id == "c21"));
-                    Assert.Equal("c12", App.selectedClass.id);
-                    Assert.Equal("c12", new SelectClassDao().findClassIdSettings());
-                    Assert.Contains("\"portalPort\":" + launcher.getPort(), Portal.Http("http://127.0.0.1:" + portal.SchoolPort + "/seed/launcher/teacherInfo?classId=c12").Replace("portNo", "portalPort"));
+                    Assert.Contains(App.gradeClassList, grade => grade.classList.Any(c => c.id == "201"));
+                    Assert.Equal("102", App.selectedClass.id);
+                    Assert.Equal("102", new SelectClassDao().findClassIdSettings());
+                    Assert.Contains("\"portalPort\":" + launcher.getPort(), Portal.Http("http://127.0.0.1:" + portal.SchoolPort + "/seed/launcher/teacherInfo?classId=102").Replace("portNo", "portalPort"));
                 }
                 finally
                 {
@@ -94,7 +94,7 @@ namespace DaldeZa.Tests
         public void OkuLinkMessagesReachTheirHandlersAndOkuLinkGetsTheLauncherState()
         {
             LauncherServerEndpoint launcher = StartLauncher(Portal.FreePort());
-            App.loginUser = new UserInfo("t001", "teacher", null, "c12", null, null, null);
+            App.loginUser = new UserInfo("t001", "teacher", null, "102", null, null, null);
             App.digitalBardUseFlg = "1";
             var monitoringServers = new BlockingCollection<MonitoringServerStartedMessage>();
             launcher.onMonitoringServerStarted += (s, e) => monitoringServers.Add(e.monitoringServerStartedMessage);
@@ -104,6 +104,8 @@ namespace DaldeZa.Tests
                 using (var okulink = Connect(launcher, "/OkuLink"))
                 {
                     Assert.True(App.okulinkOperatingFlg);
+                    // OkuLink takes the state on connecting
+                    Assert.False((bool)JObject.Parse(okulink.Next("launcher-state-info"))["childDisplayLock"]);
                     okulink.Send("{\"mainMessage\":\"okulink-change-child-display-lock\"}");
                     JObject state = JObject.Parse(okulink.Next("launcher-state-info"));
                     Assert.True((bool)state["childDisplayLock"]);
@@ -144,7 +146,7 @@ namespace DaldeZa.Tests
             var school = new SchoolServer.SchoolServer(schoolPort, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "school-data.json"));
             school.Start();
             LauncherServerEndpoint launcher = StartLauncher(schoolPort);
-            App.loginUser = new UserInfo("t001", "teacher", null, "c12", null, null, null);
+            App.loginUser = new UserInfo("t001", "teacher", null, "102", null, null, null);
             App.gradeClassList = JsonConvert.DeserializeObject<List<GradeClassDto>>("[{\"id\":\"1\",\"name\":\"1年\",\"classList\":[{\"id\":\"101\",\"name\":\"1組\"},{\"id\":\"102\",\"name\":\"2組\"}]}]");
             int changes = 0;
             EventHandler counter = (s, e) => changes++;

@@ -31,7 +31,7 @@ namespace DaldeZa.Tests
             school = new SchoolServer.SchoolServer(schoolPort, Path.Combine(output, "school-data.json"));
             school.Start();
             LauncherTests.UseSchool(schoolPort);
-            App.loginUser = new UserInfo("t001", "teacher", null, "c12", null, null, null);
+            App.loginUser = new UserInfo("t001", "teacher", null, "102", null, null, null);
             App.digitalBardUseFlg = "1";
         }
 

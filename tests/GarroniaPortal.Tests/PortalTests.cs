@@ -88,7 +88,7 @@ namespace GarroniaPortal.Tests
                 using (var stream = File.OpenRead(Path.Combine(portal.UserDir, "login_settings")))
                 {
                     var settings = (LoginSettingsDto)new BinaryFormatter().Deserialize(stream);
-                    Assert.Equal("c12", settings.chargeClassDto.chargeClassId);
+                    Assert.Equal("102", settings.chargeClassDto.chargeClassId);
                 }
             }
         }
@@ -120,17 +120,17 @@ namespace GarroniaPortal.Tests
                         Assert.Equal("login-completed", (string)login["mainMessage"]);
                         Assert.Equal("t001", (string)login["userInfo"]["userId"]);
                         Assert.Equal("teacher", (string)login["userInfo"]["userKbn"]);
-                        Assert.Equal("c12", (string)login["userInfo"]["classId"]);
-                        Assert.Contains("c21", (string)login["gradeListJson"]);
+                        Assert.Equal("102", (string)login["userInfo"]["classId"]);
+                        Assert.Contains("201", (string)login["gradeListJson"]);
                         Assert.True((bool)login["showOkulinkIconFlg"]);
                         Assert.False((bool)login["offlineLoginFlg"]);
 
-                        client.Send(new StartWebPortalMessage("c11").toJson());
+                        client.Send(new StartWebPortalMessage("101").toJson());
                         string portalUrl = portal.WaitArgs("chrome", 2)[1].Substring(APP.Length);
-                        Assert.Contains("&gradeId=g1&classId=c11", portalUrl);
+                        Assert.Contains("&gradeId=g1&classId=101", portalUrl);
                         Tuple<int, string> forward = Portal.Head(portalUrl);
                         Assert.Equal(302, forward.Item1);
-                        Assert.Contains("クラス：c11", Portal.Http(forward.Item2));
+                        Assert.Contains("クラス：101", Portal.Http(forward.Item2));
                     }
                 }
                 finally
@@ -163,7 +163,7 @@ namespace GarroniaPortal.Tests
                         okulink.Send("{\"message\":\"okulink-start\"}");
                         JObject user = JObject.Parse(okulink.Next("userId"));
                         Assert.Equal("t001", (string)user["userId"]);
-                        Assert.Equal("c12", (string)user["classId"]);
+                        Assert.Equal("102", (string)user["classId"]);
                         Assert.False((bool)user["offlineLoginFlg"]);
                         okulink.Send("{\"message\":\"okulink-end\"}");
                         portalClient.Next("okulink-end");

@@ -52,6 +52,11 @@ namespace DaldeZa.Endpoint
             {
                 App.okulinkOperatingFlg = true;
                 App.invokeWindow(() => App._screenShareServerWindow.changeStatus());
+                // OkuLink takes the locks and the share state only from launcher-state-info
+                if (App.loginUser != null)
+                {
+                    sendStateToOkulink();
+                }
             }
             else if (isLauncherClient(session))
             {
@@ -108,7 +113,6 @@ namespace DaldeZa.Endpoint
                     App.lockScreenShareFlg = !App.lockScreenShareFlg;
                     App.lockScreenShareFlg_changeTime = DateTime.Now.Ticks;
                     sendToAll(new LockChildScreenShareMessage(App.lockScreenShareFlg).toJson());
-                    App.invokeWindow(() => App._screenShareServerWindow.lockScreenShareChange());
                     sendStateToOkulink();
                 }
                 else if (OkuChangeScreenShareState.equalKind(message))

@@ -28,10 +28,14 @@ namespace DaldeZa.OriginalWindow
             btnBack.Visibility = backFlg ? Visibility.Visible : Visibility.Collapsed;
             btnYes.Visibility = yesFlg ? Visibility.Visible : Visibility.Collapsed;
             btnNo.Visibility = noFlg ? Visibility.Visible : Visibility.Collapsed;
+            if (noFlg)
+            {
+                messageReturn = MessageReturnEnum.No;
+            }
         }
 
         /// <summary>
-        /// モーダル表示し、押されたボタンを返す（閉じられた場合はBack）
+        /// モーダル表示し、押されたボタンを返す（ボタンを押さずに閉じられた場合は、「いいえ」があればNo、なければBack）
         /// </summary>
         public new MessageReturnEnum ShowDialog()
         {
