@@ -98,6 +98,7 @@ namespace OkuLink.Base
             {
                 System.Windows.MessageBox.Show("パラメータが設定されていません。");
                 Close();
+                mainWindows.Close();
                 return;
             }
             String urlStr = cmds[1];
@@ -193,8 +194,8 @@ namespace OkuLink.Base
             stopwatch.Stop();
             logger.Debug("Connected " + stopwatch.ElapsedMilliseconds);
             // Sets up after the stopwatch stops, so the logged time covers only start-up to portal
-            // connection.
-            this.showMainWindow();
+            // connection. The main window's first requests go to jetty, so it waits until jetty answers.
+            TelnoTix.JettyUtil.WaitStarting(this.showMainWindow);
         }
 
         /// <summary>

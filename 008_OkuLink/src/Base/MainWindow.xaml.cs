@@ -31,6 +31,8 @@ namespace OkuLink.Base
         {
             InitializeComponent();
             this.loadingWindow = loadingWindow;
+            // メインウィンドウを閉じたらアプリを終了する（終了処理は App.Application_Exit）
+            Closed += (s, e) => Application.Current.Shutdown();
 
             // ブラウザ：Gecko（表示）、IE 2つ（非表示）
             formHost.Child = browser;

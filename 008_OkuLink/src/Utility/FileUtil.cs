@@ -99,7 +99,7 @@ namespace OkuLink.Utility
         /// <summary>テンポラリの新しい録音ファイルパス</summary>
         public static string getTempNewVoiceFilePath()
         {
-            return getSystemTemporaryFolder() + getTimeStampFileName() + ".wav";
+            return getSystemTemporaryFolder() + getTimeStampFileName() + ".mp3";
         }
 
         /// <summary>実行ファイルのフォルダ（末尾に区切り文字なし）</summary>

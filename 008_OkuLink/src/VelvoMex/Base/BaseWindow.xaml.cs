@@ -534,9 +534,9 @@ namespace OkuLink.Base
                 InvokeScript("$.DotNet.setForceOffline(true)");
             }
             if (OfflineManager.GetInstance().IsOnline())
-                InvokeScript("if($.DotNet)$.DotNet.setOffline(true)");
-            else
                 InvokeScript("if($.DotNet)$.DotNet.setOffline(false)");
+            else
+                InvokeScript("if($.DotNet)$.DotNet.setOffline(true)");
 
             if (offlineLoginFlg == true)
                 InvokeScript("if($.DotNet)$.DotNet.setOfflineLogin(true)");
@@ -947,6 +947,7 @@ namespace OkuLink.Base
             }
             loginDto = JsonConvert.DeserializeObject<LoginDto>(str,
                 new JsonSerializerSettings { DefaultValueHandling = DefaultValueHandling.Populate });
+            ((MainWindow)this).UserLoginInfo.setLoginInfo(loginDto.loginUserName);
 
             //サーバーと通信できる場合、授業選択中の授業IDが変わるとWebSocketサーバにも授業IDの切り替えを行う。
             //授業一覧画面は、スタート画面を開いた際にログイン情報が設定されないためチェックが必要
