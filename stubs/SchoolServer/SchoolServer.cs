@@ -68,6 +68,8 @@ namespace SchoolServer
 
         public void Stop()
         {
+            // Stop ends IsListening, and with it the accept loop; Close alone leaves it spinning
+            if (listener.IsListening) listener.Stop();
             listener.Close();
         }
 
