@@ -176,13 +176,11 @@ namespace DirectShowLib
     {
         public static readonly Guid Video = Ds.FourCC("vids");
         public static readonly Guid Audio = Ds.FourCC("auds");
-        public static readonly Guid Stream = Ds.Named("MediaType.Stream");
     }
 
     public static class FormatType
     {
         public static readonly Guid VideoInfo = Ds.Named("FormatType.VideoInfo");
-        public static readonly Guid WaveEx = Ds.Named("FormatType.WaveEx");
     }
 
     public static class FilterCategory

@@ -1,6 +1,6 @@
 // Stand-in for the GeckoFX browser engine (an embedded xulrunner), which no package registry
 // serves. Only the members OkuLink calls: the browser control fetches the page itself and raises
-// the navigation events, pages talk to the host through AddMessageEventListener, and downloads
+// the navigation events (it runs no script, so no page posts a message to the host), and downloads
 // go through the persist object, which copies the source to the chosen file.
 using System;
 using System.Collections.Generic;
@@ -17,17 +17,10 @@ namespace Gecko
     public static class Xpcom
     {
         public static string ProfileDirectory { get; set; }
-        public static bool IsInitialized { get; private set; }
 
-        public static void Initialize(string binDirectory)
-        {
-            IsInitialized = true;
-        }
+        public static void Initialize(string binDirectory) { }
 
-        public static void Shutdown()
-        {
-            IsInitialized = false;
-        }
+        public static void Shutdown() { }
 
         public static T CreateInstance<T>(string contractId)
         {
@@ -146,11 +139,6 @@ namespace Gecko
     public static class LauncherDialog
     {
         public static event EventHandler<LauncherDialogEvent> Download;
-
-        public static void RaiseDownload(object sender, LauncherDialogEvent e)
-        {
-            if (Download != null) Download(sender, e);
-        }
     }
 
     public class LauncherDialogEvent : EventArgs
@@ -162,8 +150,7 @@ namespace Gecko
 
     public class GeckoMarkupDocumentViewer
     {
-        public float FullZoom { get; private set; } = 1;
-        public void SetFullZoomAttribute(float zoom) { FullZoom = zoom; }
+        public void SetFullZoomAttribute(float zoom) { }
     }
 
     public class GeckoWindow
@@ -178,23 +165,17 @@ namespace Gecko
         private readonly IntPtr context;
         public AutoJSContext(IntPtr context) { this.context = context; }
 
-        /// <summary>The stand-in has no script engine: the script is recorded in the page's
-        /// window, and the result is empty.</summary>
+        /// <summary>The stand-in has no script engine: the result is empty.</summary>
         public bool EvaluateScript(string script, nsISupports window, out string result)
         {
-            DomWindow w = window as DomWindow;
-            if (w != null) w.Scripts.Add(script);
             result = "";
-            return w != null;
+            return window is DomWindow;
         }
 
         public void Dispose() { }
     }
 
-    internal class DomWindow : nsISupports
-    {
-        public readonly List<string> Scripts = new List<string>();
-    }
+    internal class DomWindow : nsISupports { }
 
     /// <summary>The browser control: navigates by fetching the page and raising the events.</summary>
     public class GeckoWebBrowser : Control
@@ -206,26 +187,15 @@ namespace Gecko
         public event EventHandler<JavascriptErrorEventArgs> JavascriptError;
         public event EventHandler<GeckoContextMenuEventArgs> ShowContextMenu;
 
-        private readonly Dictionary<string, Action<string>> messageListeners = new Dictionary<string, Action<string>>();
         private readonly GeckoMarkupDocumentViewer viewer = new GeckoMarkupDocumentViewer();
 
         public Uri Url { get; private set; }
-        public string DocumentText { get; private set; }
         public GeckoWindow Window { get; } = new GeckoWindow { DomWindow = new DomWindow() };
 
         public GeckoMarkupDocumentViewer GetMarkupDocumentViewer() { return viewer; }
 
-        public void AddMessageEventListener(string eventName, Action<string> action)
-        {
-            messageListeners[eventName] = action;
-        }
-
-        /// <summary>What a page's message event of that name would hand to the host.</summary>
-        public void PostMessage(string eventName, string message)
-        {
-            Action<string> a;
-            if (messageListeners.TryGetValue(eventName, out a)) a(message);
-        }
+        /// <summary>Pages post their messages from script, which the stand-in does not run.</summary>
+        public void AddMessageEventListener(string eventName, Action<string> action) { }
 
         public void Navigate(string url)
         {
@@ -238,7 +208,7 @@ namespace Gecko
                 using (WebClient client = new WebClient())
                 {
                     client.Encoding = System.Text.Encoding.UTF8;
-                    DocumentText = client.DownloadString(uri);
+                    client.DownloadString(uri);
                 }
             }
             catch (WebException ex)

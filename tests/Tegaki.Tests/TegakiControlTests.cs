@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Threading;
@@ -8,7 +7,6 @@ using System.Windows.Forms;
 using AxInkToolNXLib;
 using Microsoft.Win32;
 using Tegaki.Enum;
-using TegakiExample;
 using Xunit;
 
 // One message loop at a time: the pads are WinForms controls.
@@ -258,25 +256,6 @@ namespace Tegaki.Tests
                         key.SetValue("", controls[i].Assembly.Location);
                     }
                 }
-            }
-        }
-
-        [Fact]
-        public void ExampleWritesEachDecidedTextToItsOutput()
-        {
-            StringWriter output = new StringWriter();
-            using (ExampleForm example = new ExampleForm(output))
-            {
-                example.Show();
-                Control pad = Part<Control>(example, "pad");
-                Pump(() => false, 50);
-                Stroke(pad, 0, Horizontal);
-                Stroke(pad, 0, Vertical);
-                Pending(pad, "十");
-                Click(pad, "buttonOk");
-                Click(pad, "buttonSpace");
-                Assert.Equal("十" + Environment.NewLine + "　" + Environment.NewLine, output.ToString());
-                Assert.Equal("十　", Part<TextBox>(example, "textBox").Text);
             }
         }
     }

@@ -13,7 +13,7 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.Common.Enum
         /// <summary>中</summary>
         middle = 20,
         /// <summary>大</summary>
-        large = 30
+        large = 30,
     }
     static class PenSizeEnumEx
     {

@@ -10,21 +10,21 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.Common.Enum
     {
         notSelect = 0,
         /// <summary>OKU-LINK</summary>
-        okuLink,
+        okuLink = 1,
         /// <summary>ペン</summary>
-        pen,
+        pen = 2,
         /// <summary>消しゴム</summary>
-        eraser,
+        eraser = 3,
         /// <summary>ポインター</summary>
-        pointa,
+        pointa = 4,
         /// <summary>保存</summary>
-        save,
+        save = 5,
         /// <summary>クラス選択</summary>
-        selectClass,
+        selectClass = 6,
         /// <summary>モニタリング</summary>
-        monitoring,
+        monitoring = 7,
         /// <summary>生徒ロック</summary>
-        lockChild
+        lockChild = 8,
     }
 
     static class TopMenuEnumExt
