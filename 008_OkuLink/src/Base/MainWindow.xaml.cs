@@ -204,7 +204,9 @@ namespace OkuLink.Base
                         OkuLink_PlayAttachments w = new OkuLink_PlayAttachments(this, (string)param["contentsId"], (string)param["isAllowScreenShot"]);
                         w.setFilePath += (file, source, cancel) => CallPage("setPictureFileName", file, source, cancel);
                         w.updateAttachedFile += (oldId, newId) => CallPage("updateAttachedFile", oldId, newId);
-                        w.screenShotEnd += () => CallPage("screenShotEnd");
+                        // ダウンロード後に隠されたメインウィンドウを、編集の終了で元の状態に戻す
+                        WindowState state = this.WindowState;
+                        w.screenShotEnd += () => { this.Visibility = Visibility.Visible; this.WindowState = state; CallPage("screenShotEnd"); };
                         w.Show();
                         break;
                     }

@@ -34,14 +34,14 @@ namespace OkuLink.Utility
         }
 
         /// <summary>
-        /// コンテンツの保存パス（LOCAL_CONTENTS_ROOT/ライセンスコード/oku/種別/ID）。種別のフォルダは作成する
+        /// コンテンツの保存パス（作業フォルダ/LOCAL_CONTENTS_ROOT/ライセンスコード/oku/種別/ID の絶対パス）。種別のフォルダは作成する
         /// </summary>
         /// <param name="contentsId">コンテンツID（ファイル名）</param>
         /// <param name="contentsType">0:添付 1:デジタル教材(フォルダ) 2:ペイント 3:画像 4:サムネイル 5:動画 6:音声</param>
         /// <param name="licenseCode">ライセンスコード</param>
         public static string getContentsFolderPath(string contentsId, int contentsType, string licenseCode)
         {
-            string folder = Properties.Resources.LOCAL_CONTENTS_ROOT + licenseCode + "/oku/"
+            string folder = Directory.GetCurrentDirectory() + "/" + Properties.Resources.LOCAL_CONTENTS_ROOT + licenseCode + "/oku/"
                 + WebService.WebService.getContentsTypePath(contentsType.ToString());
             Directory.CreateDirectory(folder);
             return folder + "/" + contentsId;
