@@ -151,6 +151,8 @@ namespace DaldeZa.Control
             {
                 var mousePoint = e.GetPosition(this);
                 mouseOffset = mousePoint.X;
+                lastPositionX = mousePoint.X;
+                distance = 0;
                 startOffset = HorizontalOffset;
                 isPressed = true;
                 lastTime = DateTime.Now.Ticks;
@@ -223,7 +225,8 @@ namespace DaldeZa.Control
                     eventExecuting = true;
                     isDragged = false;
                     // ドラッグとはクリックを区別するため移動閾値を超えたときのみアニメーションを開始する
-                    double v = distance / (movingTime / 10000.0);
+                    movingTime += DateTime.Now.Ticks - lastTime;
+                    double v = movingTime > 0 ? distance / (movingTime / 10000.0) : 0;
                     if (Math.Abs(v) > 0.5)
                     {
                         changedPageByDragFlg = true;
@@ -232,13 +235,13 @@ namespace DaldeZa.Control
                     else
                     {
                         // Without a flick, the page changes only if the drag went past 20% of a
-                        // page. Example: pageWidth 1000, dragged 250 gives 250 % 1000 = 250 > 200,
+                        // page. Example: pageWidth 1000, dragged 250 gives 250 > 200,
                         // so the page changes. Dragged 150 snaps back.
                         var tmpOffset = startOffset - HorizontalOffset;
 
-                        // pageWidth must be set above 0 before any drag, or the modulo and
-                        // comparison are meaningless.
-                        if (Math.Abs(tmpOffset) % pageWidth > pageWidth * 0.2)
+                        // pageWidth must be set above 0 before any drag, or the
+                        // comparison is meaningless.
+                        if (Math.Abs(tmpOffset) > pageWidth * 0.2)
                         {
                             changedPageByDragFlg = true;
                             beginScroll(tmpOffset);
