@@ -144,6 +144,7 @@ namespace DaldeZa.Control
                 // until it ends.
                 var mousePoint = e.GetPosition(this);
                 mouseOffset = mousePoint.Y;
+                lastPositionY = mousePoint.Y;
                 startOffset = VerticalOffset;
                 isPressed = true;
                 lastTime = DateTime.Now.Ticks;
@@ -252,10 +253,12 @@ namespace DaldeZa.Control
                 endValue,
                 new Duration(TimeSpan.FromMilliseconds(500)));
             beginAnim.EasingFunction = new CircleEase { EasingMode = EasingMode.EaseOut };
+            beginAnim.FillBehavior = FillBehavior.Stop;
             // アニメーション終了時イベント登録
             beginAnim.Completed += AnimationCompleted;
             // VerticalPositionプロパティに対してDoubleAnimationによるアニメーションの適用を開始
             BeginAnimation(VerticalPositionProperty, beginAnim);
+            SetCurrentValue(VerticalPositionProperty, endValue);
         }
 
         /// <summary>
