@@ -203,10 +203,10 @@ namespace DaldeZa.Endpoint.Base
                 ConcurrentDictionary<string, string> parameterMap = new ConcurrentDictionary<string, string>();
                 foreach (String prm in afterSplit)
                 {
-                    // A later duplicate key overwrites an earlier one. A pair with no '=' makes
-                    // prmSp[1] throw IndexOutOfRangeException.
+                    // A later duplicate key overwrites an earlier one. A pair with no '=' is
+                    // stored with an empty value.
                     String[] prmSp = prm.Split('=');
-                    parameterMap[prmSp[0]] = HttpUtility.UrlDecode(prmSp[1]);
+                    parameterMap[prmSp[0]] = prmSp.Length > 1 ? HttpUtility.UrlDecode(prmSp[1]) : "";
                 }
                 // Sessions whose path has no query are never added to sessionParameterMap.
                 this.sessionParameterMap[session] = parameterMap;
