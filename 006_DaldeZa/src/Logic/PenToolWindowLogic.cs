@@ -484,6 +484,7 @@ namespace DaldeZa.Logic
                 using (var memoryStream = new System.IO.MemoryStream())
                 {
                     encoder.Save(memoryStream);
+                    memoryStream.Seek(0, System.IO.SeekOrigin.Begin);
                     resultImage.BeginInit();
                     // With OnLoad the image is read fully during EndInit, so disposing the stream
                     // afterwards is fine.
