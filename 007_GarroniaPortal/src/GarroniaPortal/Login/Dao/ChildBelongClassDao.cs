@@ -3,6 +3,8 @@ using GarroniaPortal.Login.Dto;
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Security.AccessControl;
 using System.Security.Principal;
@@ -101,6 +103,7 @@ namespace GarroniaPortal.Login.Dao
                         ms.Position = 0;
                         ms.Write(bytes, 0, bytes.Length);
                         BinaryFormatter formatter = new BinaryFormatter();
+                        formatter.Binder = new ChildBelongClassBinder();
                         ms.Position = 0;
                         ChildBelongClassDto dto = (ChildBelongClassDto)formatter.Deserialize(ms);
                         list.Add(dto);
@@ -136,6 +139,26 @@ namespace GarroniaPortal.Login.Dao
                 }
             }
             return result;
+        }
+
+        /// <summary>
+        /// 読み込み時に復元できる型をクラス所属情報のアセンブリ内の型に限定する
+        /// </summary>
+        private sealed class ChildBelongClassBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Assembly asm = typeof(ChildBelongClassDto).Assembly;
+                if (new AssemblyName(assemblyName).Name == asm.GetName().Name)
+                {
+                    Type t = asm.GetType(typeName);
+                    if (t != null)
+                    {
+                        return t;
+                    }
+                }
+                throw new SerializationException("許可されていない型です: " + typeName);
+            }
         }
     }
 }
