@@ -59,6 +59,10 @@ namespace GarroniaPortal.Login.Logic
                         openBrowserImplForIE35(ref url, checkProcessFlg);
                     }
                 }
+                else if (Program.browserManager.HasBrowser(BROWSER_TYPE.EDGE))
+                {
+                    openBrowserImplForEdge(ref url, checkProcessFlg);
+                }
             }
             catch (Exception e)
             {
@@ -290,16 +294,22 @@ namespace GarroniaPortal.Login.Logic
             {
                 System.Threading.Thread.Sleep(1000);
 
+                int failCount = 0;
                 while (true)
                 {
                     try
                     {
+                        failCount++;
                         ProcessChecker.closeInternetExplolerProcess("iexplore");
                         break;
                     }
                     catch (Exception e)
                     {
                         LogUtil.Error("InternetExplolerの停止に失敗したためプロセスをKillします。", e);
+                        if (failCount > 10)
+                        {
+                            throw e;
+                        }
                         System.Threading.Thread.Sleep(500);
                     }
                 }
