@@ -133,7 +133,7 @@ namespace OkuLink
                     if (process != null && process.Length > 1)
                     {
                         logger.Error("二重起動しています。（プロセス）");
-                        Shutdown();
+                        Environment.Exit(0);
                         return;
                     }
                 }
@@ -152,7 +152,7 @@ namespace OkuLink
                         logger.Error("二重起動しています。（Mutex）");
                         mutex.Close();
                         mutex = null;
-                        Shutdown();
+                        Environment.Exit(0);
                         return;
                     }
                 }
@@ -405,6 +405,17 @@ namespace OkuLink
                 }
                 // 無いときにはプロセスを建てなおすことで対応
                 File.Delete(strFilePath);
+            }
+            catch (ArgumentException)
+            {
+                // プロセスが既に終了している場合もファイルを削除する
+                try
+                {
+                    File.Delete(strFilePath);
+                }
+                catch (Exception)
+                {
+                }
             }
             catch (Exception e)
             {
