@@ -44,8 +44,9 @@ namespace OkuLink.Base
                                     HandoffBehavior.SnapshotAndReplace);
             }
 
-            // The window stays open with opacity 0; it is hidden, not closed.
+            // The window is hidden, not closed.
             this.Opacity = 0;
+            base.Hide();
         }
 
         /// <summary>
@@ -55,6 +56,7 @@ namespace OkuLink.Base
         {
             this.txtOutMassage.Text = massageStr;
             this.Topmost = true;
+            this.Opacity = 1;
             // Calls the parameterless Window.Show, not this overload.
             this.Show();
             this.Activate();
