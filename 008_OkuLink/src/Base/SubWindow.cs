@@ -29,6 +29,7 @@ namespace OkuLink.Base {
         /// ShowDialog blocks here until the window closes.
         /// </summary>
         private void browser_DocumentCompleted(object sender, GeckoDocumentCompletedEventArgs e) {
+            browser.DocumentCompleted -= browser_DocumentCompleted;
             ShowDialog();
         }
 
