@@ -199,6 +199,12 @@ namespace OkuLink.Utility.Attachments
         {
             HideProgress();             // 処理中 Window 取り除く
 
+            if(e.Error != null)
+            {
+                LOGGER.Error(e.Error);
+                contentsSavePath = null;
+            }
+
             // A null path also gives false here, so a failed download and an empty result both end
             // up on this branch.
             if(!System.IO.File.Exists(contentsSavePath))
