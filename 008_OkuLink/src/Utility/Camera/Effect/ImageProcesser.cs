@@ -149,10 +149,12 @@ namespace OkuLink.Utility.Camera.Effect
         /// <returns></returns>
         public static Bitmap ConvertToBitmap(System.Windows.Media.Imaging.BitmapSource bitmapSource)
         {
+            if (bitmapSource.Format.BitsPerPixel != 32)
+                bitmapSource = new FormatConvertedBitmap(bitmapSource, PixelFormats.Pbgra32, null, 0);
             var width = bitmapSource.PixelWidth;
             var height = bitmapSource.PixelHeight;
-            // The stride has no 4-byte row alignment, and the buffer is read as 32bppPArgb
-            // whatever the source format is, so sources that are not 32-bit come out garbled.
+            // Sources that are not 32-bit are converted first, so the buffer can be read as
+            // 32bppPArgb with every row 4-byte aligned.
             var stride = width * ((bitmapSource.Format.BitsPerPixel + 7) / 8);
 
             var ptrBuffer = IntPtr.Zero;
@@ -188,8 +190,7 @@ namespace OkuLink.Utility.Camera.Effect
             MyBitmap = item;
 
             Bitmap picture = item;
-            // Sums R+G+B into a byte, and the cast wraps any sum above 255, e.g. 200+100+50 = 350
-            // becomes 94.
+            // Averages R, G and B into a byte gray value, e.g. 200+100+50 = 350 becomes 116.
             byte[,] picture_data =
                 new byte[item.Width, item.Height];
             byte[,] result_data;
@@ -199,9 +200,9 @@ namespace OkuLink.Utility.Camera.Effect
             for (int y = 0; y < item.Height; y++)
                 for (int x = 0; x < item.Width; x++)
                     picture_data[x, y] =
-                        (byte)(item.GetPixel(x, y).R +
+                        (byte)((item.GetPixel(x, y).R +
                                item.GetPixel(x, y).B +
-                               item.GetPixel(x, y).G);
+                               item.GetPixel(x, y).G) / 3);
 
             // The same bitmap is written in place and returned; no new image is made.
             result_data = ReverseColor(picture_data);
