@@ -553,7 +553,6 @@ namespace OkuLink.Utility.Camera {
             playerWindow.ShowPreview();
             playerWindow.CameraStartRecord(mediaFile, profile);
 
-            recordTimer.Start();
             stopwatch = new Stopwatch();
 
             // Polls up to 200 times with a 50 ms sleep, so recording has about 10 seconds to reach
@@ -568,6 +567,7 @@ namespace OkuLink.Utility.Camera {
                     // The timer and the slider measure from this moment, not from the click. Any
                     // wait in the loop above is not counted against the time limit.
                     startRecordTimeStamp = new DateTime(DateTime.Now.Ticks);
+                    recordTimer.Start();
                     vMode = VideoControlMode.Recording;
                     break;
                 }
@@ -935,6 +935,9 @@ namespace OkuLink.Utility.Camera {
                     return;
                 }
 
+                if (mediaElement.Clock.CurrentTime == null) {
+                    return;
+                }
                 // currentTimeLineValue records the value this handler wrote, so the ValueChanged
                 // handler can tell it apart from a user change.
                 double milliseconds = mediaElement.Clock.CurrentTime.Value.TotalMilliseconds;
