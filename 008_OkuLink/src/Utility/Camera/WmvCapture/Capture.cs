@@ -464,8 +464,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
                         break;
                 }
 
-            // Failures from here on are logged and not rethrown, so the constructor's catch only
-            // sees errors raised before this point.
+            // Failures from here on are logged and rethrown to the constructor's catch.
             try
             {
                 // Get the Capture Graph Builder
@@ -550,6 +549,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
             catch (System.Exception ex)
             {
                 LOGGER.Error(ex);
+                throw;
             }
             finally
             {
@@ -600,6 +600,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
                 // input. From then on, stills cannot be taken until the graph is rebuilt.
                 DsError.ThrowExceptionForHR(m_FilterGraph.Disconnect(m_pCaptureOut));
                 Marshal.ThrowExceptionForHR(m_FilterGraph.Connect(m_pCaptureOut, ipin0));
+                DsError.ThrowExceptionForHR(m_FilterGraph.Disconnect(m_pSnd));
                 Marshal.ThrowExceptionForHR(m_FilterGraph.Connect(m_pSnd, ipin1));
             }
             catch (System.Exception ex)
@@ -932,8 +933,9 @@ namespace OkuLink.Utility.Camera.WmvCapture
             VideoInfoHeader header = (VideoInfoHeader)Marshal.PtrToStructure(media.formatPtr, typeof(VideoInfoHeader));
             width = header.BmiHeader.Width;
             height = header.BmiHeader.Height;
-            // Bytes per row from the connected RGB24 type. For example, 1280 wide x 24/8 = 3840.
-            stride = width * (header.BmiHeader.BitCount / 8);
+            // Bytes per row from the connected RGB24 type, rounded up to a multiple of four bytes.
+            // For example, 1280 wide x 24/8 = 3840.
+            stride = ((width * (header.BmiHeader.BitCount / 8)) + 3) & ~3;
 
             DsUtils.FreeAMMediaType(media);
             media = null;
@@ -1072,6 +1074,7 @@ namespace OkuLink.Utility.Camera.WmvCapture
             }
             catch
             {
+                m_snapWantOne = false;
                 Marshal.FreeCoTaskMem(m_ipBuffer);
                 m_ipBuffer = IntPtr.Zero;
                 throw;
@@ -1091,6 +1094,10 @@ namespace OkuLink.Utility.Camera.WmvCapture
         public void StartRecord(string szOutputFileName, string prxData)
         {
             this.Start(szOutputFileName, prxData);
+            if (!this.m_bRunning && szOutputFileName != "")
+            {
+                throw new CamException("Failed to start recording");
+            }
         }
 
         /// <summary>
