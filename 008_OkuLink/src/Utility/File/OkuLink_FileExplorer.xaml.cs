@@ -129,6 +129,7 @@ namespace OkuLink.Utility.File
         private string strKeyWordFlash = string.Empty;
         private bool flashDispFlg = false;
         private bool getFlashFlg = false;
+        private bool flashDownloadFailed = false;
         private string reFlashFile = string.Empty;
         private string subjectCode = string.Empty;
         public delegate void SendFlashInfoToWeb(string flashFile,string flashContentId, string zipFileName, string materialName,bool isCancel);
@@ -432,7 +433,7 @@ namespace OkuLink.Utility.File
                 regstr.Append("*");
                 StringBuilder regex = new StringBuilder();
                 regex.Append("(");
-                regex.Append(keyword);
+                regex.Append(Regex.Escape(keyword));
                 regex.Append(")");
                 // The wildcard pass is case-insensitive on Windows. The regex then runs on the
                 // full path, so a keyword that also appears in the parent path still matches.
@@ -470,7 +471,7 @@ namespace OkuLink.Utility.File
                 List<String> folders = new List<String>();
                 StringBuilder regex = new StringBuilder();
                 regex.Append("^.*");
-                regex.Append(keyword);
+                regex.Append(Regex.Escape(keyword));
                 regex.Append(".*$");
                 string[] ff = System.IO.Directory.GetLogicalDrives();
                 foreach (string f in ff)
@@ -1290,7 +1291,7 @@ namespace OkuLink.Utility.File
                 regstr.Append("*");
                 StringBuilder regex = new StringBuilder();
                 regex.Append("^.*");
-                regex.Append(param.KeyWord);
+                regex.Append(Regex.Escape(param.KeyWord));
                 regex.Append(".*");
                 // The "\\" alternative (a literal backslash) keeps the group valid when every
                 // switch is off. Example: keyword "abc" with only pictures on gives
@@ -1974,6 +1975,7 @@ namespace OkuLink.Utility.File
                 Thread.Sleep(300);
 
                 //サーバから許諾されたデジタル教材をダウンロードしてコンテンツフォルダに配置
+                this.flashDownloadFailed = false;
                 DownloadFlashZipFile(flashContentId, zipFileName, localContentsRoot, flashContents);
                 var ret = new List<string>() {
                        flashContentsThumbANS,
@@ -1990,6 +1992,10 @@ namespace OkuLink.Utility.File
                     {
                         Thread.Sleep(300);
                     } while (getFlashFlg);
+                    if (this.flashDownloadFailed)
+                    {
+                        throw new Exception("デジタル教材のダウンロードに失敗しました。");
+                    }
                     UseFlashWorker.ReportProgress(0, ret);
                 }
                 else
@@ -2016,6 +2022,15 @@ namespace OkuLink.Utility.File
         {
             this.HideProgressMessage();
             this.isExecute = false;
+            if (e.Error != null)
+            {
+                LOGGER.Error(e.Error.Message, e.Error);
+                this.Dispatcher.BeginInvoke((Action)(() =>
+                {
+                    this.messageWindow.Show(e.Error.Message);
+                    Utility.DoEvents();
+                }));
+            }
             closeMeFlash();
         }
 
@@ -2244,6 +2259,10 @@ namespace OkuLink.Utility.File
             if (subjectCode != "")
             {
                 SetSubjectPanel(subjectCode);
+            }
+            else
+            {
+                SetSubjectPanel(SUBJECT_CODE_ALL);
             }
         }
 
@@ -2498,6 +2517,11 @@ namespace OkuLink.Utility.File
         /// </summary>
         private void DownloadFlashCompleted(object sender, AsyncCompletedEventArgs e)
         {
+            this.flashDownloadFailed = e.Cancelled || e.Error != null;
+            if (e.Error != null)
+            {
+                LOGGER.Error("Flashコンテンツダウンロードに失敗しました。", e.Error);
+            }
             this.getFlashFlg = false;
             if (e.Cancelled)
             {
@@ -2589,7 +2613,7 @@ namespace OkuLink.Utility.File
             LoginDto loginDto = this.baseWindow.GetLoginDto();
             StringBuilder regex = new StringBuilder();
             regex.Append("^.*");
-            regex.Append(this.strKeyWordFlash);
+            regex.Append(Regex.Escape(this.strKeyWordFlash));
             regex.Append(".*$");
             List<String> subjectCodeSelected = GetSelectSubjectList();
             var userAgent = UpdateUserAgent();
