@@ -308,9 +308,9 @@ namespace OkuLink.Utility.File
                 string path = null;
                 try
                 {
-                    // AbsolutePath throws on a relative Uri; that case is caught, leaving path
-                    // null, and the Uri is then loaded directly.
-                    path = pathItem.Icon.AbsolutePath;
+                    // IsFile throws on a relative Uri; that case is caught, and a non-file Uri
+                    // also leaves path null, so the Uri is then loaded directly.
+                    path = pathItem.Icon.IsFile ? pathItem.Icon.LocalPath : null;
                 }
                 catch
                 {
@@ -321,7 +321,7 @@ namespace OkuLink.Utility.File
                 }
                 else
                 {
-                    using (var stream = System.IO.File.OpenRead(pathItem.Icon.AbsolutePath))
+                    using (var stream = System.IO.File.OpenRead(path))
                     {
                         var bitmapImage = new BitmapImage();
                         bitmapImage.BeginInit();
