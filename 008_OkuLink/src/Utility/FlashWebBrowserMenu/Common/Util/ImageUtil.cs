@@ -39,11 +39,11 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.Common.Util
         /// <summary>画像を縮小</summary>
         public static Bitmap shrinkBmp(Bitmap targetBmp, int percent)
         {
-            Bitmap outputBitmap = new Bitmap(targetBmp.Width / (100 / percent), targetBmp.Height / (100 / percent));
+            Bitmap outputBitmap = new Bitmap(targetBmp.Width * percent / 100, targetBmp.Height * percent / 100);
 
             Graphics g = Graphics.FromImage(outputBitmap);
             g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.HighQualityBicubic;
-            g.DrawImage(targetBmp, 0, 0, targetBmp.Width / (100 / percent), targetBmp.Height / (100 / percent));
+            g.DrawImage(targetBmp, 0, 0, targetBmp.Width * percent / 100, targetBmp.Height * percent / 100);
             // The Graphics is disposed here, but the returned bitmap is owned by the caller.
             g.Dispose();
             return outputBitmap;
