@@ -371,8 +371,8 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow
 
         /// <summary>
         /// Rebuilds eraserPixels from the given mask, or from an opaque full-window rectangle when
-        /// the mask is null. It also sets bytesPerPixel and stride to match the new buffer. On
-        /// failure the old buffer is left in place.
+        /// the mask is null. It also sets bytesPerPixel, stride, canvasWidth and canvasHeight to
+        /// match the new buffer. On failure the old buffer is left in place.
         /// </summary>
         private void initEraserPixels(ImageSource image)
         {
@@ -425,6 +425,8 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow
                 int arraySize = stride * bmp.PixelHeight;
                 eraserPixels = new byte[arraySize];
                 bmp.CopyPixels(eraserPixels, stride, 0);
+                canvasWidth = bmp.PixelWidth;
+                canvasHeight = bmp.PixelHeight;
             }
             catch (Exception ex)
             {
