@@ -160,15 +160,13 @@ namespace OkuLink.Tests
                 launcher.Sessions.Single().Close();
                 WaitFor(() => Socket(pipe).State == WebSocketState.Closed, "the dropped link");
 
-                // The socket is closed, not yet dropped: this send fails on it and its error drops it.
+                // A send on the dropped link connects again and is sent once the new link is open.
                 pipe.webSocket_SendChangeClassId("7");
-                WaitFor(() => Socket(pipe) == null, "the link given up");
-                // The next send finds no link and connects again; both messages are lost.
-                pipe.webSocket_SendChangeClassId("8");
                 launcher.WaitOpen(pipe, 2);
-                pipe.webSocket_SendChangeClassId("9");
-                WaitFor(() => launcher.Received.Count == 1, "the class change");
-                Assert.Equal("{\"mainMessage\":\"okulink-change-class\",\"classId\":\"9\"}", launcher.Received.Single());
+                pipe.webSocket_SendChangeClassId("8");
+                WaitFor(() => launcher.Received.Count == 2, "the class changes");
+                Assert.Equal(new[] { "{\"mainMessage\":\"okulink-change-class\",\"classId\":\"7\"}",
+                    "{\"mainMessage\":\"okulink-change-class\",\"classId\":\"8\"}" }, launcher.Received);
             }
             finally
             {

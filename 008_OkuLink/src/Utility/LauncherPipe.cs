@@ -175,13 +175,18 @@ namespace OkuLink.Utility
         }
 
         /// <summary>
-        /// A failed send is not retried after reconnecting, so the message that failed is lost.
+        /// A failed send is sent again once the reconnected socket has opened.
         /// </summary>
         private void sendMassage(string massage)
         {
             logger.Info("送信メッセージ: " + massage);
             try
             {
+                // Send on a dropped link does not throw, so a closed link goes to the reconnect.
+                if (launcherwebSocket.State == WebSocketState.Closed)
+                {
+                    throw new InvalidOperationException("launcher link closed");
+                }
                 launcherwebSocket.Send(massage);
             }
             //WebSocketが接続していない場合はDisconnectedエラーがでるため再接続処理を行う
@@ -197,9 +202,19 @@ namespace OkuLink.Utility
                 {
                     try
                     {
-                        // Open does not throw on connect failure, so the first attempt normally
-                        // counts as success even when the launcher is down.
+                        // Open does not throw on connect failure, so the attempt counts as success
+                        // only when the message is sent on the reopened socket.
                         ConnectPortal(baseWindow, port);
+                        WebSocket reconnected = launcherwebSocket;
+                        for (int wait = 0; wait < 50 && reconnected.State == WebSocketState.Connecting; wait++)
+                        {
+                            Thread.Sleep(100);
+                        }
+                        if (reconnected.State != WebSocketState.Open)
+                        {
+                            throw new InvalidOperationException("launcher link not open");
+                        }
+                        reconnected.Send(massage);
                         CONSECT_FLG = true;
                         break;
                     }
@@ -267,7 +282,7 @@ namespace OkuLink.Utility
 
                 // Scripts run only when one of the browsers is showing, so a hidden page is not
                 // updated here.
-                if ((baseWindow.ieBrowser.Visibility == Visibility.Visible) || (baseWindow.ieSubBrowser.Visibility == Visibility.Visible))
+                if ((bool)baseWindow.Dispatcher.Invoke(DispatcherPriority.Normal, new Func<bool>(() => (baseWindow.ieBrowser.Visibility == Visibility.Visible) || (baseWindow.ieSubBrowser.Visibility == Visibility.Visible))))
                 {
                     logger.Debug("JS実行開始");
 
