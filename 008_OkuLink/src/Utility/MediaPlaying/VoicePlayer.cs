@@ -75,6 +75,11 @@ namespace OkuLink.Utility.MediaPlaying
         {
             this.isLoading = true;
 
+            if (player != null)
+            {
+                player.Stop();
+                player.Close();
+            }
             player = new System.Windows.Media.MediaPlayer();
             player.ScrubbingEnabled = false;
             player.MediaOpened += new EventHandler(MediaOpened);
@@ -104,7 +109,16 @@ namespace OkuLink.Utility.MediaPlaying
             {
                 this.voiceId = voiceId;
                 this.isDownloading = true;
-                DownloadMediaFile();
+                try
+                {
+                    DownloadMediaFile();
+                }
+                catch
+                {
+                    this.voiceId = null;
+                    this.isDownloading = false;
+                    throw;
+                }
                 isNew = true;
             }
 
