@@ -198,7 +198,10 @@ namespace OkuLink.Utility
                 {
                     // byte[] から Drawing.Image に変換する。
                     //  ※ dll の ver と System~.dll の ver が異なるため、一度 Drawing.Image に変換する必要がある
-                    return new System.Drawing.Bitmap(ms);
+                    using (System.Drawing.Bitmap tmp = new System.Drawing.Bitmap(ms))
+                    {
+                        return new System.Drawing.Bitmap(tmp);
+                    }
                 }
             }
             catch (Exception ex)
@@ -234,7 +237,7 @@ namespace OkuLink.Utility
                 double w = area.ExtentWidth;
 
                 //縮小、拡大倍率を計算
-                double ratio = w / img_width;
+                double ratio = Math.Min(w / img_width, area.ExtentHeight / img_height);
 
                 LOGGER.Debug(string.Format("画像と印刷領域の拡縮倍率[{0}]", ratio));
 
