@@ -36,6 +36,8 @@ namespace OkuLink.Utility
         private const string executeCommandOption1 = "/GETACTIVESCHEME ";
         private const string executeCommandOption2 = "/QUERY ";
         private const string executeCommandOption3 = "/SETDCVALUEINDEX ";
+        private const string executeCommandOption4 = "/SETACVALUEINDEX ";
+        private const string executeCommandOption5 = "/SETACTIVE ";
 
         /// <summary>
         /// パラメータ
@@ -150,9 +152,12 @@ namespace OkuLink.Utility
             Process p = new Process();
 
             // Each GUID from getGuId ends with a space, so plain concatenation yields "powercfg
-            // /SETDCVALUEINDEX <scheme> <sub> <setting> 100". Only the on-battery (DC) value is
-            // set. The three lookups must run first, and an empty lookup drops its argument.
+            // /SETDCVALUEINDEX <scheme> <sub> <setting> 100". The on-battery (DC) and mains (AC)
+            // values are both set, then the scheme is re-applied. The three lookups must run
+            // first, and an empty lookup drops its argument.
             string result = executeProcess(p, executeCommand + executeCommandOption3 + ca.SCHEME_GUID + ca.SUB_GUID + ca.SETTING_GUID + maxValue);
+            executeProcess(new Process(), executeCommand + executeCommandOption4 + ca.SCHEME_GUID + ca.SUB_GUID + ca.SETTING_GUID + maxValue);
+            executeProcess(new Process(), executeCommand + executeCommandOption5 + ca.SCHEME_GUID);
         }
 
         /// <summary>
@@ -429,8 +434,9 @@ namespace OkuLink.Utility
                 wc.Headers[HttpRequestHeader.Cookie] = cookie;
 
                 using (Stream ms = wc.OpenRead(sbURL.ToString()))
+                using (System.Drawing.Bitmap tmp = new System.Drawing.Bitmap(ms))
                 {
-                    return new System.Drawing.Bitmap(ms);
+                    return new System.Drawing.Bitmap(tmp);
                 }
             }
             catch (Exception e)
