@@ -220,6 +220,7 @@ namespace OkuLink.Utility
                         player.BufferingProgress < 1
                       )
                 {
+                    Utility.DoEvents();
                     System.Threading.Thread.Sleep(50);
                 }
 
@@ -315,6 +316,7 @@ namespace OkuLink.Utility
                         player.BufferingProgress < 1
                       )
                 {
+                    Utility.DoEvents();
                     System.Threading.Thread.Sleep(50);
                 }
 
