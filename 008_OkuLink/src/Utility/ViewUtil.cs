@@ -40,7 +40,7 @@ namespace OkuLink.Utility
         {
             long nowTime = DateTime.Now.Ticks;
 
-            if (nowTime > lastTapTime + 3000)
+            if (nowTime > lastTapTime + (3000 * 10000))
             {
                 lastTapTime = nowTime;
                 return false;
