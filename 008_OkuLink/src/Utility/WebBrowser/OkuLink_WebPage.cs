@@ -246,13 +246,14 @@ namespace OkuLink.Utility.WebBrowser
             if (e.KeyCode == System.Windows.Forms.Keys.Back)
             {
                 // テキスト入力エレメントを監視
-                string tagName = browser.Document.ActiveElement.TagName.ToLower();
+                var activeElement = browser.Document.ActiveElement;
+                string tagName = activeElement != null ? activeElement.TagName.ToLower() : string.Empty;
                 // Backspace outside a text field is claimed as an input key, so the browser does
                 // not treat it as history back. Inside an input or textarea it still deletes text.
                 if (tagName != "input" && tagName != "textarea")
                 {
-                    // ActiveElement can be null on a page with no focusable element, so this read
-                    // can throw.
+                    // ActiveElement can be null on a page with no focusable element, and then
+                    // Backspace is claimed as well.
                     e.IsInputKey = true;
                 }
             }
