@@ -638,6 +638,9 @@ namespace OkuLink.Utility.Camera
             // 圧縮処理実行
             LOGGER.Debug("音声圧縮コマンド実施");
             Process p = Process.Start(psInfo);
+            StringBuilder errOutput = new StringBuilder();
+            p.ErrorDataReceived += (s, ev) => { if (ev.Data != null) errOutput.AppendLine(ev.Data); };
+            p.BeginErrorReadLine();
 
             // 音響ファイル圧縮が終了するまで待機
             LOGGER.Debug("音声圧縮コマンド実行終了まで待機");
@@ -650,8 +653,9 @@ namespace OkuLink.Utility.Camera
             // Both output streams are redirected, so they are read here to collect FFmpeg's
             // messages for the log.
             LOGGER.Debug(p.StandardOutput.ReadToEnd());
+            p.WaitForExit();
             LOGGER.Debug("音声圧縮コマンドのエラー出力内容を取得する");
-            LOGGER.Error(p.StandardError.ReadToEnd());
+            LOGGER.Error(errOutput.ToString());
 
             // シェルが開いたプロセスを破棄し、終了
             LOGGER.Debug("音声圧縮コマンドプロセスを破棄する");
