@@ -120,9 +120,9 @@ namespace OkuLink.WebService
             LOGGER.Debug("HTTP内容：" + request.RawUrl.ToString());
 
             // [1]はコンテンツのフォルダ名が入ってくる。
-            if (param.Length >= 1)
+            if (param.Length >= 2)
             {
-                if ("contents".Equals(param[1]) == true)
+                if ("contents".Equals(param[1]) == true && param.Length >= 4)
                 {
                     bool bServer = false;
                     if (searchFile(concatString(root, loginDto.forLoginUrlRandomString, "/oku"), param[2], param[3]) == false)
@@ -194,7 +194,7 @@ namespace OkuLink.WebService
                 else if ("onlinestatus".Equals(param[1]) == true)
                 {
                     bool isOnline = true;
-                    if ("true".Equals(param[2]) == false) isOnline = false;
+                    if (param.Length < 3 || "true".Equals(param[2]) == false) isOnline = false;
                     this.baseWindow.Dispatcher.BeginInvoke(
                         new Action(() => { ((MainWindow)this.baseWindow).SetOnlineStatus(isOnline.ToString()); }));
                     response.StatusCode = 200;
