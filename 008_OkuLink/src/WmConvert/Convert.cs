@@ -141,8 +141,8 @@ namespace WmConvert
                             // in a long.
                             start = start * samplhz / 10000;
                             stop = stop * samplhz / 10000;
-                            DsError.ThrowExceptionForHR(seeker.SetPositions(start, AMSeekingSeekingFlags.RelativePositioning, null, AMSeekingSeekingFlags.NoPositioning));
-                            DsError.ThrowExceptionForHR(seeker.SetPositions(null, AMSeekingSeekingFlags.NoPositioning, stop, AMSeekingSeekingFlags.RelativePositioning));
+                            DsError.ThrowExceptionForHR(seeker.SetPositions(start, AMSeekingSeekingFlags.AbsolutePositioning, null, AMSeekingSeekingFlags.NoPositioning));
+                            DsError.ThrowExceptionForHR(seeker.SetPositions(null, AMSeekingSeekingFlags.NoPositioning, stop, AMSeekingSeekingFlags.AbsolutePositioning));
                         }
 
                         Marshal.ThrowExceptionForHR(mediaControl.Run());
@@ -168,6 +168,7 @@ namespace WmConvert
         public void Stop()
         {
             ((IMediaControl)m_FilterGraph).Stop();
+            m_bRunning = false;
         }
 
         public void WaitComplete()
@@ -509,6 +510,7 @@ namespace WmConvert
             catch (Exception ex)
             {
                 Console.WriteLine(ex.Message);
+                throw;
             }
             finally
             {
