@@ -62,9 +62,9 @@ namespace okulink_Register
 
         public static string GetPath(CSIDL folderCSIDL)
         {
-            // 255 characters covers MAX_PATH (260) only nearly; the shell writes into this buffer
+            // The buffer holds MAX_PATH (260) characters; the shell writes into this buffer
             // without being told its size.
-            StringBuilder sb = new StringBuilder(255);//バッファ用意
+            StringBuilder sb = new StringBuilder(260);//バッファ用意
             // The return value is ignored, so an unknown or missing folder yields an empty string
             // rather than an error; fCreate false never creates the folder.
             SHGetSpecialFolderPath(System.IntPtr.Zero, sb, (int)folderCSIDL, false);//取得
