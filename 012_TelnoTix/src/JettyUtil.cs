@@ -35,8 +35,12 @@ namespace TelnoTix
             try
             {
                 // If no port in the range is free, GetUnusePort returns 0 and the server is
-                // started with jetty.port=0.
+                // not started.
                 port = GetUnusePort(startPort, endPort);
+                if (port == 0)
+                {
+                    throw new InvalidOperationException("No free port in range " + startPort + "-" + endPort);
+                }
                 // Marks that localAdress now holds the chosen port, so SetProxy will not overwrite
                 // it.
                 startJettyFlg = true;
