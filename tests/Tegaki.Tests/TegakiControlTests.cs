@@ -168,8 +168,12 @@ namespace Tegaki.Tests
             TegakiControl pad = Host("E4", 700, 260);
             Control boxes = Part<Control>(pad, "panelFreeHands");
             AxInkToolNX ink = Part<AxInkToolNX>(pad, "inkTool");
+            // Either switch first clears what was written.
+            Stroke(pad, 0, Vertical);
+            Assert.Equal("｜", Pending(pad, "｜"));
             Click(pad, "buttonKindChange");
             Assert.True(Part<TwoBackGroundButton>(pad, "buttonKindChange").IsSelect);
+            Assert.Equal("", Part<Label>(pad, "labelTempText").Text);
             Assert.Equal(enumBackGroundImage.Engrish.getBase64Image(boxes.Width / boxes.Height), ink.BackImageText);
             // Full-width results are narrowed, and a skipped box is a space.
             Stroke(pad, 0, Vertical);

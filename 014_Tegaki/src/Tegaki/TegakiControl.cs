@@ -264,7 +264,7 @@ namespace Tegaki
                 //labelTempTextに最大の文字サイズを適用
                 Graphics g = CreateGraphics();
                 // The font size is the largest whole point size whose line fits the label height.
-                labelTempText.Font = new System.Drawing.Font("メイリオ", setFontSize("フォントサイズ", labelTempText.Height, g));
+                labelTempText.Font = new System.Drawing.Font("メイリオ", Math.Max(1, setFontSize("フォントサイズ", labelTempText.Height, g)));
                 //変換結果表示パネルとOKボタン縦幅設定。インプットパネル
                 panelFreeHands.Top = panelTempText.Top + panelTempText.Height + 5;
                 buttonOk.Top = panelFreeHands.Top;
@@ -667,7 +667,7 @@ namespace Tegaki
         private void changeLanguageKind(Enum.enumLanguageKind kind)
         {
             //切替ボタンを単体で使用している場合を想定し、切替処理の最初にエディタをクリアする
-            if (((kind == Enum.enumLanguageKind.Japanese) && !buttonKindChange.IsSelect)
+            if (((kind == Enum.enumLanguageKind.Engrish) && !buttonKindChange.IsSelect)
                 || (kind == Enum.enumLanguageKind.Japanese) && buttonKindChange.IsSelect)
             {
                 cleanInk();
