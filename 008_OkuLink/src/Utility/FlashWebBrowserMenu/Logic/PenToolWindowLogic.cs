@@ -391,6 +391,7 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.Logic
             using (System.IO.MemoryStream ms = new System.IO.MemoryStream())
             {
                 encoder.Save(ms);
+                ms.Seek(0, System.IO.SeekOrigin.Begin);
                 BitmapImage bitmapImage = new BitmapImage();
                 bitmapImage.BeginInit();
                 // OnLoad reads the whole stream during EndInit, so the image is still usable after

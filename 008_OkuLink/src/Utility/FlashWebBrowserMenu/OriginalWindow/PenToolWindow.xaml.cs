@@ -408,6 +408,7 @@ namespace OkuLink.Utility.FlashWebBrowserMenu.OriginalWindow
                 using (var mem = new MemoryStream())
                 {
                     encoder.Save(mem);
+                    mem.Seek(0, SeekOrigin.Begin);
                     bi.BeginInit();
                     bi.CacheOption = BitmapCacheOption.OnLoad;
                     bi.CreateOptions = BitmapCreateOptions.None;
