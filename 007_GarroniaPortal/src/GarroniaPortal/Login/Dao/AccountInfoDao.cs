@@ -152,6 +152,7 @@ namespace GarroniaPortal.Login.Dao
                             {
                                 byte[] bytes = Convert.FromBase64String(columns[1]);
                                 BinaryFormatter formatter = new BinaryFormatter();
+                                formatter.Binder = new ChildBelongClassDao.DtoBinder();
                                 MemoryStream ms = new MemoryStream();
                                 ms.Position = 0;
                                 ms.Write(bytes, 0, bytes.Length);

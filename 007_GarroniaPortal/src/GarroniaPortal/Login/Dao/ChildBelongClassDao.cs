@@ -103,7 +103,7 @@ namespace GarroniaPortal.Login.Dao
                         ms.Position = 0;
                         ms.Write(bytes, 0, bytes.Length);
                         BinaryFormatter formatter = new BinaryFormatter();
-                        formatter.Binder = new ChildBelongClassBinder();
+                        formatter.Binder = new DtoBinder();
                         ms.Position = 0;
                         ChildBelongClassDto dto = (ChildBelongClassDto)formatter.Deserialize(ms);
                         list.Add(dto);
@@ -142,9 +142,9 @@ namespace GarroniaPortal.Login.Dao
         }
 
         /// <summary>
-        /// 読み込み時に復元できる型をクラス所属情報のアセンブリ内の型に限定する
+        /// 読み込み時に復元できる型を保存情報のDTOがあるアセンブリ内の型に限定する
         /// </summary>
-        private sealed class ChildBelongClassBinder : SerializationBinder
+        internal sealed class DtoBinder : SerializationBinder
         {
             public override Type BindToType(string assemblyName, string typeName)
             {
