@@ -299,7 +299,8 @@ namespace OkuLink.Utility.WebBrowser
             // refresh.
             if (e.KeyCode == Keys.Back)
             {
-                string tagName = browser.Document.ActiveElement.TagName.ToLower();
+                var activeElement = browser.Document.ActiveElement;
+                string tagName = activeElement != null ? activeElement.TagName.ToLower() : string.Empty;
                 if (tagName != "input" && tagName != "textarea")
                 {
                     //フォームの入力以外はバックキーを無効
