@@ -401,6 +401,7 @@ namespace OkuLink.Utility
                         player.BufferingProgress < 1
                       )
                 {
+                    Utility.DoEvents();
                     System.Threading.Thread.Sleep(50);
                 }
 
