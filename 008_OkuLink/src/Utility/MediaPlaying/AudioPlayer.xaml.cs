@@ -377,6 +377,10 @@ namespace OkuLink.Utility.MediaPlaying
                 {
                     return;
                 }
+                if (mediaElement.Clock.CurrentTime == null)
+                {
+                    return;
+                }
                 // メディアの時刻をつまみに設定
                 double value = mediaElement.Clock.CurrentTime.Value.TotalMilliseconds;
                 sliderMediaTimeLine.Value = value;

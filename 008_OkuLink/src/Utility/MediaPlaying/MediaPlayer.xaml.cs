@@ -372,6 +372,10 @@ namespace OkuLink.Utility.MediaPlaying
                     return;
                 }
 
+                if (this.mediaElement.Clock.CurrentTime == null)
+                {
+                    return;
+                }
                 // The slider follows the clock; the same value is stored so ValueChanged can tell
                 // this update apart from a user change.
                 double value = this.mediaElement.Clock.CurrentTime.Value.TotalMilliseconds;

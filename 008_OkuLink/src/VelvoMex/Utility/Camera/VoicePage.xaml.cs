@@ -830,9 +830,12 @@ namespace OkuLink.Utility.Camera
                 {
                     return;
                 }
-                // CurrentTime.Value is read before the HasValue check below; the slider position
-                // and currentTimeLineValue are kept equal here so ValueChanged can tell playback
-                // updates from user input.
+                if (this.mediaElement.Clock.CurrentTime == null)
+                {
+                    return;
+                }
+                // The slider position and currentTimeLineValue are kept equal here so ValueChanged
+                // can tell playback updates from user input.
                 double value = this.mediaElement.Clock.CurrentTime.Value.TotalMilliseconds;
                 sliderMediaTimeLine.Value = value;
                 currentTimeLineValue = value;
