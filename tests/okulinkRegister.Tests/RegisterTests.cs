@@ -143,7 +143,9 @@ namespace okulinkRegister.Tests
             string okuLink = Path.Combine(targetDir, "OkuLink");
             File.Copy("/bin/sleep", okuLink);
             Process app = Start(okuLink, "30");
-            Process jetty = Process.Start(new ProcessStartInfo("sleep", "30") { UseShellExecute = false });
+            string java = Path.Combine(targetDir, "java.exe");
+            File.Copy("/bin/sleep", java);
+            Process jetty = Process.Start(new ProcessStartInfo(java, "30") { UseShellExecute = false });
             try
             {
                 Directory.CreateDirectory(Path.Combine(appDir, "RequiredComponentStarter"));
@@ -170,8 +172,12 @@ namespace okulinkRegister.Tests
         }
 
         [Fact]
-        public void WithoutJettyPidOrUserPortPostgresStillStopsOnTheDefaultPort()
+        public void AStaleJettyPidSparesItsProgramAndWithoutUserPortPostgresStopsOnTheDefaultPort()
         {
+            // After a reboot the old jetty PID names another program.
+            Process other = Start("sleep", "30");
+            Directory.CreateDirectory(Path.Combine(appDir, "RequiredComponentStarter"));
+            File.WriteAllText(Path.Combine(appDir, "RequiredComponentStarter", "jetty.pid"), other.Id + "\n");
             Directory.CreateDirectory(Path.Combine(appDir, "OkuLink"));
             File.WriteAllText(Path.Combine(appDir, "OkuLink", "OkuLinkSettingDefault.ini"), "PostgresPort = 5432\n");
             File.WriteAllText(Path.Combine(appDir, "OkuLink", "OkuLinkSetting.ini"), "ServerPort = 8080\n");
@@ -180,6 +186,7 @@ namespace okulinkRegister.Tests
             new HostedRegister(targetDir).RunBeforeUninstall(new Hashtable { { "TARGETDIR", targetDir } });
 
             Assert.Equal("-p 5432", WaitForRun());
+            Assert.False(other.HasExited);
         }
 
         [Fact]

@@ -757,11 +757,12 @@ namespace okulink_Register
 				using (StreamReader sr = new StreamReader(Path.Combine(appDir, @"RequiredComponentStarter\jetty.pid"), Encoding.GetEncoding("utf-8")))
 				{
 					// The first line of jetty.pid must be a decimal PID. A missing file, bad text
-					// or an exited process all end in the empty catch.
+					// or an exited process all end in the empty catch. A stale file's PID may be
+					// reused by another program, so only a java.exe process is killed.
 					int pid = int.Parse(sr.ReadLine());
 
 					Process p = Process.GetProcessById(pid);
-					if (p != null)
+					if (p != null && p.MainModule.FileName.ToUpper().Contains("JAVA.EXE"))
 					{
 						p.Kill();
 					}
