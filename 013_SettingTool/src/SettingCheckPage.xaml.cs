@@ -249,13 +249,12 @@ namespace SettingTool
             //供給用サーバアドレス
             replaces[@"RemoteServerAddress = .+/okulink/"] = @"RemoteServerAddress = " + App.CurrentSettingToolDto.GetServerAddressFullString() + @"/okulink/";
             //ポート番号の設定
-            replaces[App.BeforeSettingToolDto.PostgreSQLPort] = App.CurrentSettingToolDto.PostgreSQLPort;
-            // These port keys are raw old values used as regex patterns, so every occurrence of
-            // that digit sequence in the file is replaced, not only the port settings; an empty
-            // old value matches at every position.
-            replaces[App.BeforeSettingToolDto.JettyPort] = App.CurrentSettingToolDto.JettyPort;
-            replaces[App.BeforeSettingToolDto.VelvoMexHttpPort] = App.CurrentSettingToolDto.VelvoMexHttpPort;
-            replaces[App.BeforeSettingToolDto.VelvoMexUdpPort] = App.CurrentSettingToolDto.VelvoMexUdpPort;
+            // Each old port is replaced only as the value of its own key (the jetty port also in
+            // the localhost address), so the same digits elsewhere in the file stay.
+            replaces[@"(?<=^PostgresPort = )" + App.BeforeSettingToolDto.PostgreSQLPort + @"\b"] = App.CurrentSettingToolDto.PostgreSQLPort;
+            replaces[@"(?<=^ServerPort = |localhost:)" + App.BeforeSettingToolDto.JettyPort + @"\b"] = App.CurrentSettingToolDto.JettyPort;
+            replaces[@"(?<=^WebServicePort = )" + App.BeforeSettingToolDto.VelvoMexHttpPort + @"\b"] = App.CurrentSettingToolDto.VelvoMexHttpPort;
+            replaces[@"(?<=^BroadcastPort = )" + App.BeforeSettingToolDto.VelvoMexUdpPort + @"\b"] = App.CurrentSettingToolDto.VelvoMexUdpPort;
             ReplaceSettingFile(Path.Combine(GarroniaDirPath, Properties.Settings.Default.OkuLinkSettingDefaultPath), Encoding.UTF8, replaces);
 
             //【オクリンク】読みこみ
