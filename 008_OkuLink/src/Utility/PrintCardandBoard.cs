@@ -5,9 +5,9 @@ namespace OkuLink.Utility
 {
     internal class PrintCardandBoard
     {
-        public void getPrintItem(byte[] source)
+        public Image getPrintItem(byte[] source)
         {
-            Image.FromStream(new MemoryStream(source, 0, source.Length), true);
+            return Image.FromStream(new MemoryStream(source, 0, source.Length), true);
         }
     }
 }
