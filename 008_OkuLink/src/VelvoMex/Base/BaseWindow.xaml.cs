@@ -15,6 +15,7 @@ using System.Windows.Media;
 using OkuLink.WebService;
 using System.Diagnostics;
 using System.Collections;
+using System.Reflection;
 
 namespace OkuLink.Base
 {
@@ -499,7 +500,11 @@ namespace OkuLink.Base
                 String functionName = e.Uri.AbsolutePath.Substring(1);
                 String arg = Url.Substring(Url.IndexOf("?") + 1);
                 arg = HttpUtility.UrlDecode(arg);
-                this.GetType().GetMethod(functionName).Invoke(this, new object[] { arg });
+                MethodInfo method = GetPageMethod(functionName);
+                if (method != null)
+                {
+                    method.Invoke(this, new object[] { arg });
+                }
             }
             else if (Url.StartsWith("javascript:"))
             {
@@ -831,14 +836,37 @@ namespace OkuLink.Base
             string functionName = p.Substring(0, p.IndexOf("?"));
             string arg = p.Substring(p.IndexOf("?") + 1);
             arg = HttpUtility.UrlDecode(arg);
-            this.GetType().GetMethod(functionName).Invoke(this, new object[] { arg });
+            MethodInfo method = GetPageMethod(functionName);
+            if (method != null)
+            {
+                method.Invoke(this, new object[] { arg });
+            }
         }
 
         public void browser_CallEvent_Print(string p)
         {
             string functionName = p.Substring(0, p.IndexOf("?"));
             string arg = p.Substring(p.IndexOf("?") + 1);
-            this.GetType().GetMethod(functionName).Invoke(this, new object[] { arg });
+            MethodInfo method = GetPageMethod(functionName);
+            if (method != null)
+            {
+                method.Invoke(this, new object[] { arg });
+            }
+        }
+
+        /// <summary>
+        /// ページから呼び出すメソッドを取得
+        /// </summary>
+        /// <param name="functionName">メソッド名</param>
+        /// <returns>このウィンドウ自身の、文字列1つを取る公開メソッド。それ以外の名前はnull</returns>
+        private MethodInfo GetPageMethod(String functionName)
+        {
+            MethodInfo method = this.GetType().GetMethod(functionName, new Type[] { typeof(String) });
+            if (method == null || !typeof(BaseWindow).IsAssignableFrom(method.DeclaringType))
+            {
+                return null;
+            }
+            return method;
         }
 
         #region 進捗ウィンドウ
