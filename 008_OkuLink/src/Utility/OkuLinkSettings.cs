@@ -132,5 +132,11 @@ namespace OkuLink.Utility
         {
             return GetValue("VideoRenderer");
         }
+
+        //設定ファイルからコンテンツアップロード用ユーザ（OKULINKTASK）のパスワード読み取り
+        public static string TaskAccountPassword()
+        {
+            return GetValue("TaskAccountPassword");
+        }
     }
 }

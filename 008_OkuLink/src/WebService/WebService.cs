@@ -53,7 +53,7 @@ namespace OkuLink.WebService
 
             sendLoginDto = new LoginDto();
             sendLoginDto.loginUserId = "OKULINKTASK";
-            sendLoginDto.privatePassword = "privatePassword";
+            sendLoginDto.privatePassword = OkuLinkSettings.TaskAccountPassword();
 
             init();
         }

@@ -686,7 +686,7 @@ namespace OkuLink.Base
             LoginDto loginDto = new LoginDto();
             //　コンテンツアップロード用ユーザを作成
             loginDto.loginUserId = "OKULINKTASK";
-            loginDto.privatePassword = "privatePassword";
+            loginDto.privatePassword = OkuLinkSettings.TaskAccountPassword();
             loginDto.selectedClassId = 1;
             loginDto.forLoginUrlRandomString = this.loginDto.forLoginUrlRandomString;
 
