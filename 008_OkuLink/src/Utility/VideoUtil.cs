@@ -49,10 +49,18 @@ namespace OkuLink.Utility
                     player.Position = TimeSpan.FromSeconds(second);
                 }
 
+                // 開けないメディアファイルはMediaOpenedが発生しないので、GetMediaFileTotalTimeと同じ時間制限で諦める
+                DateTime startTime = new DateTime(DateTime.Now.Ticks);
                 while (isLoading)
                 {
                     Utility.DoEvents();
                     System.Threading.Thread.Sleep(50);
+
+                    if ((DateTime.Now - startTime).TotalSeconds > 10)
+                    {
+                        throw new OkuLink.Utility.File.FileFatalException(
+                            string.Format("メディアファイルは正しくありません。{0}ファイル名：[{1}]", Environment.NewLine, srcPath));
+                    }
                 }
 
                 // 倍率
